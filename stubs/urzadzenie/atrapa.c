@@ -1,0 +1,409 @@
+/*
+ * ATRAPA URZĄDZEŃ (stand-in for the devices): nie jest to oprogramowanie puszki ani odbiorników.
+ * Demon FUSE, który w katalogu montowania wystawia:
+ *   hidraw0     - puszka "Uniwersalny Konfigurator Radiowy" (VID 04D8, PID 55AB): wykonuje komendy
+ *                 raportów opisanych na początku 002_ObslugaUrzadzenia/src/ObslugaPuszki/FunkcjePuszki.cs
+ *                 i przekazuje pakiety radiowe urządzeniom z pliku danych (urzadzenia.txt),
+ *   hidraw1     - "Przywolywacz" (ten sam VID i PID): każda linia zapisana do pliku "przyciski"
+ *                 ("ID klawisz bateria kanal", np. "0A0B0C0D 5 0 1") staje się jednym raportem wejściowym,
+ *   przyciski   - wejście dla przywoływacza,
+ *   devices     - opis urządzeń dla atrapy libudev.so.1 (libudev_atrapa.c).
+ * Wypisuje po jednej linii dla każdego obsłużonego raportu i pakietu.
+ * Użycie: atrapa <katalog_montowania> <plik_urzadzen>
+ */
+#define FUSE_USE_VERSION 35
+#include <fuse.h>
+#include <errno.h>
+#include <fcntl.h>
+#include <sys/ioctl.h>
+#include <linux/hidraw.h>
+#include <poll.h>
+#include <pthread.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+#include <time.h>
+#include <unistd.h>
+
+#define RAPORT 64
+#define PAMIEC 256
+#define REG_PAYLOADLENGTH 0x32
+
+/* Deskryptor raportów: vendor-defined, 64 bajty wejścia i wyjścia, bez numerów raportów. */
+static const unsigned char deskryptor[] = {
+    0x06, 0x00, 0xFF, 0x09, 0x01, 0xA1, 0x01, 0x15, 0x00, 0x26, 0xFF, 0x00, 0x75, 0x08,
+    0x95, 0x40, 0x09, 0x01, 0x81, 0x02, 0x95, 0x40, 0x09, 0x01, 0x91, 0x02, 0xC0
+};
+
+struct hid {
+    const char *nazwa;
+    unsigned char kolejka[32][RAPORT];
+    int poczatek, ile;
+    struct fuse_pollhandle *ph;
+};
+static struct hid hidy[2] = { { "hidraw0" }, { "hidraw1" } };
+static const char *opis_urzadzen =
+    "hidraw0\t04d8\t55ab\t0100\t0001\tBrirazo s. j.\tUniwersalny Konfigurator Radiowy\n"
+    "hidraw1\t04d8\t55ab\t0100\t0002\tBrirazo s. j.\tPrzywolywacz\n";
+static pthread_mutex_t blokada = PTHREAD_MUTEX_INITIALIZER;
+
+/* Urządzenie radiowe z pliku danych */
+struct urzadzenie {
+    unsigned char klasa[2], id[4], nip[5], wersja[2];
+    int spi, obudzone, slot, potwierdzone;
+    unsigned char transakcja[3], potwierdzona_transakcja[3];
+    unsigned char pamiec[PAMIEC];
+};
+static struct urzadzenie urzadzenia[32];
+static int liczba_urzadzen;
+
+/* Stan puszki */
+static int radio, timeout_ms = 50, szyfrowanie, licznik_przywolywacza;
+static unsigned char rejestry[128];
+
+static void wypisz(const char *naglowek, const unsigned char *d, int n)
+{
+    printf("%s", naglowek);
+    for (int i = 0; i < n; i++) printf(" %02X", d[i]);
+    printf("\n");
+    fflush(stdout);
+}
+
+static int hex(const char *s, unsigned char *wynik, int n)
+{
+    if ((int)strlen(s) != 2 * n) return 0;
+    for (int i = 0; i < n; i++) {
+        unsigned v;
+        if (sscanf(s + 2 * i, "%2x", &v) != 1) return 0;
+        wynik[i] = (unsigned char)v;
+    }
+    return 1;
+}
+
+/* Linia pliku: klasa ID NIP wersja spi nazwa, np. "0300 0A0B0C0D 1234567890 0103 1 Brama" */
+static void wczytaj_urzadzenia(const char *plik)
+{
+    FILE *f = fopen(plik, "r");
+    char linia[256], k[8], id[16], nip[16], w[8], nazwa[64];
+    int spi;
+    if (!f) { perror(plik); exit(1); }
+    while (fgets(linia, sizeof linia, f) && liczba_urzadzen < 32) {
+        struct urzadzenie *u = &urzadzenia[liczba_urzadzen];
+        nazwa[0] = 0;
+        if (linia[0] == '#' || sscanf(linia, "%7s %15s %15s %7s %d %63[^\n]", k, id, nip, w, &spi, nazwa) < 5) continue;
+        if (!hex(k, u->klasa, 2) || !hex(id, u->id, 4) || !hex(nip, u->nip, 5) || !hex(w, u->wersja, 2)) continue;
+        u->spi = spi;
+        u->obudzone = !spi;
+        u->slot = rand() & 0xFF;
+        memset(u->pamiec + 1, ' ', 20); /* nazwa w rejestrach 1..20 */
+        memcpy(u->pamiec + 1, nazwa, strlen(nazwa) < 20 ? strlen(nazwa) : 20);
+        memcpy(u->pamiec + 68, u->nip, 5); /* NIP w rejestrach 68..72 */
+        printf("urzadzenie %s: klasa %s ID %s NIP %s wersja %s %s\n", nazwa, k, id, nip, w, spi ? "spi" : "czuwa");
+        liczba_urzadzen++;
+    }
+    fclose(f);
+}
+
+static void dodaj_raport(struct hid *h, const unsigned char *r)
+{
+    if (h->ile == 32) return;
+    memcpy(h->kolejka[(h->poczatek + h->ile++) % 32], r, RAPORT);
+    if (h->ph) {
+        fuse_notify_poll(h->ph);
+        fuse_pollhandle_destroy(h->ph);
+        h->ph = NULL;
+    }
+}
+
+static unsigned char crc8(const unsigned char *d, int n)
+{
+    unsigned char c = 0;
+    for (int i = 0; i < n; i++) {
+        c ^= d[i];
+        for (int b = 0; b < 8; b++) c = (c & 0x80) ? (unsigned char)((c << 1) ^ 0x07) : (unsigned char)(c << 1);
+    }
+    return c;
+}
+
+static int pasuje(const unsigned char *a, const unsigned char *wlasne, int n)
+{
+    static const unsigned char wszyscy[4] = { 0xFF, 0xFF, 0xFF, 0xFF };
+    return memcmp(a, wlasne, n) == 0 || memcmp(a, wszyscy, n) == 0;
+}
+
+/* Pakiet radiowy do urządzeń; zwraca długość odpowiedzi albo -1, gdy nikt nie odpowiada. */
+static int nadaj(const unsigned char *p, int n, unsigned char *odp)
+{
+    wypisz("radio: pakiet", p, n);
+    if (radio == 2) { printf("radio: brak pilotow na 27 MHz\n"); return -1; }
+    if (rejestry[REG_PAYLOADLENGTH] == 36) { /* ramka HCS: budzenie */
+        if (n != 11 || p[0] != 0x01 || crc8(p, 10) != p[10]) { printf("radio: ramka HCS odrzucona\n"); return -1; }
+        for (int i = 0; i < liczba_urzadzen; i++) {
+            struct urzadzenie *u = &urzadzenia[i];
+            if (u->spi && pasuje(p + 1, u->id, 4) && pasuje(p + 5, u->klasa, 2)) {
+                u->obudzone = 1;
+                u->slot = rand() & 0xFF;
+                u->potwierdzone = 0;
+                wypisz("radio: obudzone", u->id, 4);
+            }
+        }
+        return -1;
+    }
+    if (n == 6) { /* potwierdzenie znalezienia: [klasa][ID] */
+        for (int i = 0; i < liczba_urzadzen; i++)
+            if (memcmp(p, urzadzenia[i].klasa, 2) == 0 && memcmp(p + 2, urzadzenia[i].id, 4) == 0) {
+                urzadzenia[i].potwierdzone = 1;
+                memcpy(urzadzenia[i].potwierdzona_transakcja, urzadzenia[i].transakcja, 3);
+                wypisz("radio: potwierdzone", urzadzenia[i].id, 4);
+            }
+        return -1;
+    }
+    if (n < 7) return -1;
+    for (int i = 0; i < liczba_urzadzen; i++) {
+        struct urzadzenie *u = &urzadzenia[i];
+        int adres = n > 8 ? p[7] | p[8] << 8 : 0;
+        if (!u->obudzone || !pasuje(p, u->klasa, 2)) continue;
+        memcpy(odp, u->klasa, 2);
+        memcpy(odp + 2, u->id, 4);
+        if (p[6] == 2) { /* PrzedstawSie: własne ID albo slot losowany przy obudzeniu */
+            if (memcmp(p + 2, u->id, 4) != 0) {
+                if (p[5] != u->slot || (u->potwierdzone && memcmp(p + 2, u->potwierdzona_transakcja, 3) == 0)) continue;
+                memcpy(u->transakcja, p + 2, 3);
+            }
+            memcpy(odp + 6, u->nip, 5);
+            return 11;
+        }
+        if (!pasuje(p + 2, u->id, 4)) continue;
+        switch (p[6]) {
+        case 3: /* OdezwijSie */
+            odp[6] = 3;
+            return 7;
+        case 4: /* Zapisz: [adres LSB, MSB][dane] */
+            if (n < 9 || adres + n - 9 > PAMIEC) return -1;
+            memcpy(u->pamiec + adres, p + 9, n - 9);
+            memcpy(odp + 6, p + 6, 3);
+            return 9;
+        case 5: /* Odczytaj: [adres LSB, MSB][liczba] */
+            if (n < 10 || adres + p[9] > PAMIEC || p[9] > 55) return -1;
+            memcpy(odp + 6, u->pamiec + adres, p[9]);
+            return 6 + p[9];
+        case 6: /* Wersja */
+            memcpy(odp + 6, u->wersja, 2);
+            return 8;
+        default: /* HejoChceZTobaGadac i nieznane: bez odpowiedzi */
+            return -1;
+        }
+    }
+    return -1;
+}
+
+/* Komenda puszki: r = raport od komputera, odp = raport zwrotny; zwraca czas oczekiwania radia w ms */
+static int puszka(const unsigned char *r, unsigned char *odp)
+{
+    int n = r[1] > RAPORT - 2 ? RAPORT - 2 : r[1], czekaj = 0;
+    const unsigned char *d = r + 2;
+    memset(odp, 0, RAPORT);
+    odp[0] = r[0];
+    wypisz("puszka: raport", r, 2 + n);
+    switch (r[0]) {
+    case 1: /* WyslijPakiet */
+        nadaj(d, n, odp + 3);
+        break;
+    case 2: { /* WyslijPakietZOdpowiedzia */
+        int dl = nadaj(d, n, odp + 3);
+        if (dl < 0) { odp[1] = 2; czekaj = timeout_ms; }
+        else { odp[2] = (unsigned char)dl; wypisz("radio: odpowiedz", odp + 3, dl); }
+        break;
+    }
+    case 3: /* ResetujRadio */
+        memset(rejestry, 0, sizeof rejestry);
+        break;
+    case 4: /* UstawRejestry: pary [adres][wartość] */
+        if (n % 2) { odp[1] = 1; break; }
+        for (int i = 0; i < n; i += 2) rejestry[d[i] & 0x7F] = d[i + 1];
+        break;
+    case 5: /* ZmienRadio */
+        if (n != 1 || d[0] > 2) { odp[1] = 1; break; }
+        radio = d[0];
+        break;
+    case 6: /* ZmienTimeOut */
+        if (n != 2) { odp[1] = 1; break; }
+        timeout_ms = d[0] | d[1] << 8;
+        break;
+    case 7: /* WlaczSzyfrowanie */
+        if (n < 1 || n > 8) { odp[1] = 1; break; }
+        szyfrowanie = 1;
+        break;
+    case 8: /* WylaczSzyfrowanie */
+        szyfrowanie = 0;
+        break;
+    default:
+        odp[1] = 1;
+    }
+    printf("puszka: komenda %d status %d (radio %d, timeout %d ms, szyfrowanie %d)\n", odp[0], odp[1], radio, timeout_ms, szyfrowanie);
+    fflush(stdout);
+    return czekaj;
+}
+
+/* Linia "ID klawisz bateria kanal" -> raport wejściowy przywoływacza */
+static void przycisk(const char *linia)
+{
+    char id[16];
+    unsigned klawisz, bateria, kanal;
+    unsigned char r[RAPORT] = { 0 };
+    if (sscanf(linia, "%15s %u %u %u", id, &klawisz, &bateria, &kanal) != 4 || !hex(id, r + 6, 4) || klawisz > 127) {
+        printf("przywolywacz: zla linia: %s\n", linia);
+        return;
+    }
+    r[0] = 1;
+    r[1] = 10;
+    r[2] = (unsigned char)licznik_przywolywacza;
+    r[3] = (unsigned char)(licznik_przywolywacza++ >> 8);
+    r[10] = (unsigned char)((bateria ? 0x80 : 0) | klawisz);
+    r[11] = (unsigned char)kanal;
+    wypisz("przywolywacz: raport", r, 12);
+    dodaj_raport(&hidy[1], r);
+}
+
+static int numer(const char *sciezka)
+{
+    if (strcmp(sciezka, "/hidraw0") == 0) return 0;
+    if (strcmp(sciezka, "/hidraw1") == 0) return 1;
+    if (strcmp(sciezka, "/przyciski") == 0) return 2;
+    if (strcmp(sciezka, "/devices") == 0) return 3;
+    return -1;
+}
+
+static int a_getattr(const char *sciezka, struct stat *st, struct fuse_file_info *fi)
+{
+    (void)fi;
+    memset(st, 0, sizeof *st);
+    if (strcmp(sciezka, "/") == 0) { st->st_mode = S_IFDIR | 0755; st->st_nlink = 2; return 0; }
+    int k = numer(sciezka);
+    if (k < 0) return -ENOENT;
+    st->st_mode = S_IFREG | (k == 3 ? 0444 : 0666);
+    st->st_nlink = 1;
+    st->st_size = k == 3 ? (off_t)strlen(opis_urzadzen) : 0;
+    return 0;
+}
+
+static int a_readdir(const char *sciezka, void *buf, fuse_fill_dir_t wypelnij, off_t o, struct fuse_file_info *fi, enum fuse_readdir_flags fl)
+{
+    (void)sciezka; (void)o; (void)fi; (void)fl;
+    const char *nazwy[] = { ".", "..", "hidraw0", "hidraw1", "przyciski", "devices" };
+    for (int i = 0; i < 6; i++) wypelnij(buf, nazwy[i], NULL, 0, 0);
+    return 0;
+}
+
+static int a_open(const char *sciezka, struct fuse_file_info *fi)
+{
+    if (numer(sciezka) < 0) return -ENOENT;
+    fi->direct_io = 1;
+    fi->nonseekable = 1;
+    return 0;
+}
+
+static int a_truncate(const char *sciezka, off_t o, struct fuse_file_info *fi) { (void)sciezka; (void)o; (void)fi; return 0; }
+
+static int a_read(const char *sciezka, char *buf, size_t n, off_t o, struct fuse_file_info *fi)
+{
+    (void)fi;
+    int k = numer(sciezka), wynik = -EAGAIN;
+    if (k == 3) {
+        size_t dl = strlen(opis_urzadzen);
+        if ((size_t)o >= dl) return 0;
+        if (n > dl - o) n = dl - o;
+        memcpy(buf, opis_urzadzen + o, n);
+        return (int)n;
+    }
+    if (k > 1) return 0;
+    pthread_mutex_lock(&blokada);
+    struct hid *h = &hidy[k];
+    if (h->ile > 0) {
+        wynik = n < RAPORT ? (int)n : RAPORT;
+        memcpy(buf, h->kolejka[h->poczatek], wynik);
+        h->poczatek = (h->poczatek + 1) % 32;
+        h->ile--;
+    }
+    pthread_mutex_unlock(&blokada);
+    return wynik;
+}
+
+static int a_write(const char *sciezka, const char *buf, size_t n, off_t o, struct fuse_file_info *fi)
+{
+    (void)o; (void)fi;
+    int k = numer(sciezka);
+    unsigned char r[RAPORT] = { 0 }, odp[RAPORT];
+    if (k == 2) {
+        char *tekst = strndup(buf, n), *zapis = NULL;
+        pthread_mutex_lock(&blokada);
+        for (char *l = strtok_r(tekst, "\n", &zapis); l; l = strtok_r(NULL, "\n", &zapis)) przycisk(l);
+        pthread_mutex_unlock(&blokada);
+        free(tekst);
+        return (int)n;
+    }
+    if (k < 0 || k > 1) return -EACCES;
+    /* HidSharp pisze 65 bajtów: bajt 0 to numer raportu 0 */
+    const char *d = n == RAPORT + 1 ? buf + 1 : buf;
+    memcpy(r, d, n - (d - buf) < RAPORT ? n - (d - buf) : RAPORT);
+    if (k == 1) {
+        wypisz("przywolywacz: potwierdzenie", r, 12);
+        printf("przywolywacz: komenda %d rozmiar %d licznik %d bajty4-5 %02X %02X ID %02X%02X%02X%02X bateria %d klawisz %d kanal %d\n",
+               r[0], r[1], r[2] | r[3] << 8, r[4], r[5], r[6], r[7], r[8], r[9], r[10] >> 7, r[10] & 127, r[11]);
+        fflush(stdout);
+        return (int)n;
+    }
+    pthread_mutex_lock(&blokada);
+    int czekaj = puszka(r, odp);
+    pthread_mutex_unlock(&blokada);
+    if (czekaj) usleep(czekaj * 1000); /* odpowiedź radiowa nie przyszła w czasie timeoutu */
+    pthread_mutex_lock(&blokada);
+    dodaj_raport(&hidy[0], odp);
+    pthread_mutex_unlock(&blokada);
+    return (int)n;
+}
+
+static int a_ioctl(const char *sciezka, unsigned int cmd, void *arg, struct fuse_file_info *fi, unsigned int fl, void *dane)
+{
+    (void)arg; (void)fi; (void)fl;
+    int k = numer(sciezka);
+    if (k < 0 || k > 1) return -ENOTTY;
+    if (cmd == HIDIOCGRDESCSIZE) { *(int *)dane = sizeof deskryptor; return 0; }
+    if (cmd == HIDIOCGRDESC) {
+        struct hidraw_report_descriptor *rd = dane;
+        rd->size = sizeof deskryptor;
+        memcpy(rd->value, deskryptor, sizeof deskryptor);
+        return 0;
+    }
+    return -ENOTTY;
+}
+
+static int a_poll(const char *sciezka, struct fuse_file_info *fi, struct fuse_pollhandle *ph, unsigned *zdarzenia)
+{
+    (void)fi;
+    int k = numer(sciezka);
+    *zdarzenia = POLLOUT;
+    if (k < 0 || k > 1) { if (ph) fuse_pollhandle_destroy(ph); return 0; }
+    pthread_mutex_lock(&blokada);
+    if (ph) {
+        if (hidy[k].ph) fuse_pollhandle_destroy(hidy[k].ph);
+        hidy[k].ph = ph;
+    }
+    if (hidy[k].ile > 0) *zdarzenia |= POLLIN;
+    pthread_mutex_unlock(&blokada);
+    return 0;
+}
+
+static const struct fuse_operations operacje = {
+    .getattr = a_getattr, .readdir = a_readdir, .open = a_open, .truncate = a_truncate,
+    .read = a_read, .write = a_write, .ioctl = a_ioctl, .poll = a_poll,
+};
+
+int main(int argc, char *argv[])
+{
+    if (argc != 3) { fprintf(stderr, "uzycie: %s <katalog_montowania> <plik_urzadzen>\n", argv[0]); return 1; }
+    srand((unsigned)time(NULL) ^ (unsigned)getpid());
+    wczytaj_urzadzenia(argv[2]);
+    char *args[] = { argv[0], "-f", "-o", "auto_unmount", argv[1], NULL };
+    return fuse_main(5, args, &operacje, NULL);
+}
