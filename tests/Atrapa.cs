@@ -1,0 +1,60 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading;
+using UrzadzenieHID;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Testy
+{
+    /// <summary>
+    /// Uruchamia atrapę urządzeń (stubs/urzadzenie/atrapa) w /tmp/hidstub z danymi testowymi i łączy się z puszką.
+    /// Testy trzeba uruchomić z LD_LIBRARY_PATH wskazującym stubs/urzadzenie (atrapa libudev.so.1).
+    /// </summary>
+    public class Atrapa : IDisposable
+    {
+        public const string Katalog = "/tmp/hidstub";
+        public static readonly string Repozytorium = ZnajdzRepozytorium();
+        private readonly Process demon;
+        private readonly StringBuilder wyjscie = new StringBuilder();
+
+        public HumanInterfaceDevice Puszka { get; private set; }
+
+        public Atrapa()
+        {
+            Directory.CreateDirectory(Katalog);
+            demon = Process.Start(new ProcessStartInfo(Path.Combine(Repozytorium, "stubs/urzadzenie/atrapa"),
+                Katalog + " " + Path.Combine(Repozytorium, "tests/urzadzenia_testowe.txt"))
+            { UseShellExecute = false, RedirectStandardOutput = true });
+            demon.OutputDataReceived += (s, e) => { lock (wyjscie) wyjscie.AppendLine(e.Data); };
+            demon.BeginOutputReadLine();
+            for (int i = 0; i < 50 && !File.Exists(Path.Combine(Katalog, "devices")); i++)
+                Thread.Sleep(100);
+            Puszka = new HumanInterfaceDevice(0x04D8, 0x55AB);
+            Assert.True(Puszka.Connect(), "brak puszki atrapy");
+        }
+
+        public string Wyjscie { get { lock (wyjscie) return wyjscie.ToString(); } }
+
+        public void Dispose()
+        {
+            Puszka.Dispose();
+            demon.Kill();
+            demon.WaitForExit();
+        }
+
+        private static string ZnajdzRepozytorium()
+        {
+            string katalog = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(katalog, "Radio.slnx")))
+                katalog = Path.GetDirectoryName(katalog);
+            return katalog;
+        }
+    }
+
+    [CollectionDefinition("Atrapa")]
+    public class KolekcjaAtrapy : ICollectionFixture<Atrapa> { }
+}
