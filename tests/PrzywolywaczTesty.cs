@@ -29,6 +29,8 @@ namespace Testy
             program.BeginOutputReadLine();
             try
             {
+                for (int i = 0; i < 200 && !atrapa.Wyjscie.Contains("hidraw1: otwarty do czytania"); i++)
+                    Thread.Sleep(100);
                 // tak jak użytkownik: linie dopisane do pliku przyciski atrapy
                 Process.Start("sh", "-c \"printf '0A0B0C0D 127 1 2\\n11223344 5 0 3\\n' > " + Atrapa.Katalog + "/przyciski\"").WaitForExit();
                 for (int i = 0; i < 200 && Regex.Matches(Tekst(wyjscie), "Kanal odbiorczy").Count < 2; i++)

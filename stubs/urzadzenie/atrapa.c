@@ -35,13 +35,14 @@ static const unsigned char deskryptor[] = {
     0x95, 0x40, 0x09, 0x01, 0x81, 0x02, 0x95, 0x40, 0x09, 0x01, 0x91, 0x02, 0xC0
 };
 
-struct hid {
-    const char *nazwa;
+/* Otwarcie węzła hidraw: własna kolejka raportów, więc odpowiedź puszki trafia do tego, kto pisał */
+struct otwarcie {
+    int hid, uzywane, czyta;
     unsigned char kolejka[32][RAPORT];
     int poczatek, ile;
     struct fuse_pollhandle *ph;
 };
-static struct hid hidy[2] = { { "hidraw0" }, { "hidraw1" } };
+static struct otwarcie otwarcia[32];
 static const char *opis_urzadzen =
     "hidraw0\t04d8\t55ab\t0100\t0001\tBrirazo s. j.\tUniwersalny Konfigurator Radiowy\n"
     "hidraw1\t04d8\t55ab\t0100\t0002\tBrirazo s. j.\tPrzywolywacz\n";
@@ -104,7 +105,7 @@ static void wczytaj_urzadzenia(const char *plik)
     fclose(f);
 }
 
-static void dodaj_raport(struct hid *h, const unsigned char *r)
+static void dodaj_raport(struct otwarcie *h, const unsigned char *r)
 {
     if (h->ile == 32) return;
     memcpy(h->kolejka[(h->poczatek + h->ile++) % 32], r, RAPORT);
@@ -262,7 +263,8 @@ static void przycisk(const char *linia)
     r[10] = (unsigned char)((bateria ? 0x80 : 0) | klawisz);
     r[11] = (unsigned char)kanal;
     wypisz("przywolywacz: raport", r, 12);
-    dodaj_raport(&hidy[1], r);
+    for (int i = 0; i < 32; i++)
+        if (otwarcia[i].uzywane && otwarcia[i].hid == 1) dodaj_raport(&otwarcia[i], r);
 }
 
 static int numer(const char *sciezka)
@@ -276,7 +278,6 @@ static int numer(const char *sciezka)
 
 static int a_getattr(const char *sciezka, struct stat *st, struct fuse_file_info *fi)
 {
-    (void)fi;
     memset(st, 0, sizeof *st);
     if (strcmp(sciezka, "/") == 0) { st->st_mode = S_IFDIR | 0755; st->st_nlink = 2; return 0; }
     int k = numer(sciezka);
@@ -297,9 +298,31 @@ static int a_readdir(const char *sciezka, void *buf, fuse_fill_dir_t wypelnij, o
 
 static int a_open(const char *sciezka, struct fuse_file_info *fi)
 {
-    if (numer(sciezka) < 0) return -ENOENT;
+    int k = numer(sciezka), i;
+    if (k < 0) return -ENOENT;
     fi->direct_io = 1;
     fi->nonseekable = 1;
+    if (k > 1) return 0;
+    pthread_mutex_lock(&blokada);
+    for (i = 0; i < 32 && otwarcia[i].uzywane; i++);
+    if (i < 32) {
+        memset(&otwarcia[i], 0, sizeof otwarcia[i]);
+        otwarcia[i].uzywane = 1;
+        otwarcia[i].hid = k;
+        fi->fh = i;
+    }
+    pthread_mutex_unlock(&blokada);
+    return i < 32 ? 0 : -EMFILE;
+}
+
+static int a_release(const char *sciezka, struct fuse_file_info *fi)
+{
+    if (numer(sciezka) > 1) return 0;
+    pthread_mutex_lock(&blokada);
+    if (otwarcia[fi->fh].ph) fuse_pollhandle_destroy(otwarcia[fi->fh].ph);
+    otwarcia[fi->fh].ph = NULL;
+    otwarcia[fi->fh].uzywane = 0;
+    pthread_mutex_unlock(&blokada);
     return 0;
 }
 
@@ -307,7 +330,6 @@ static int a_truncate(const char *sciezka, off_t o, struct fuse_file_info *fi) {
 
 static int a_read(const char *sciezka, char *buf, size_t n, off_t o, struct fuse_file_info *fi)
 {
-    (void)fi;
     int k = numer(sciezka), wynik = -EAGAIN;
     if (k == 3) {
         size_t dl = strlen(opis_urzadzen);
@@ -318,7 +340,7 @@ static int a_read(const char *sciezka, char *buf, size_t n, off_t o, struct fuse
     }
     if (k > 1) return 0;
     pthread_mutex_lock(&blokada);
-    struct hid *h = &hidy[k];
+    struct otwarcie *h = &otwarcia[fi->fh];
     if (h->ile > 0) {
         wynik = n < RAPORT ? (int)n : RAPORT;
         memcpy(buf, h->kolejka[h->poczatek], wynik);
@@ -331,7 +353,7 @@ static int a_read(const char *sciezka, char *buf, size_t n, off_t o, struct fuse
 
 static int a_write(const char *sciezka, const char *buf, size_t n, off_t o, struct fuse_file_info *fi)
 {
-    (void)o; (void)fi;
+    (void)o;
     int k = numer(sciezka);
     unsigned char r[RAPORT] = { 0 }, odp[RAPORT];
     if (k == 2) {
@@ -358,7 +380,7 @@ static int a_write(const char *sciezka, const char *buf, size_t n, off_t o, stru
     pthread_mutex_unlock(&blokada);
     if (czekaj) usleep(czekaj * 1000); /* odpowiedź radiowa nie przyszła w czasie timeoutu */
     pthread_mutex_lock(&blokada);
-    dodaj_raport(&hidy[0], odp);
+    dodaj_raport(&otwarcia[fi->fh], odp);
     pthread_mutex_unlock(&blokada);
     return (int)n;
 }
@@ -380,22 +402,26 @@ static int a_ioctl(const char *sciezka, unsigned int cmd, void *arg, struct fuse
 
 static int a_poll(const char *sciezka, struct fuse_file_info *fi, struct fuse_pollhandle *ph, unsigned *zdarzenia)
 {
-    (void)fi;
     int k = numer(sciezka);
     *zdarzenia = POLLOUT;
     if (k < 0 || k > 1) { if (ph) fuse_pollhandle_destroy(ph); return 0; }
     pthread_mutex_lock(&blokada);
-    if (ph) {
-        if (hidy[k].ph) fuse_pollhandle_destroy(hidy[k].ph);
-        hidy[k].ph = ph;
+    if (!otwarcia[fi->fh].czyta) {
+        otwarcia[fi->fh].czyta = 1;
+        printf("hidraw%d: otwarty do czytania\n", k);
+        fflush(stdout);
     }
-    if (hidy[k].ile > 0) *zdarzenia |= POLLIN;
+    if (ph) {
+        if (otwarcia[fi->fh].ph) fuse_pollhandle_destroy(otwarcia[fi->fh].ph);
+        otwarcia[fi->fh].ph = ph;
+    }
+    if (otwarcia[fi->fh].ile > 0) *zdarzenia |= POLLIN;
     pthread_mutex_unlock(&blokada);
     return 0;
 }
 
 static const struct fuse_operations operacje = {
-    .getattr = a_getattr, .readdir = a_readdir, .open = a_open, .truncate = a_truncate,
+    .getattr = a_getattr, .readdir = a_readdir, .open = a_open, .release = a_release, .truncate = a_truncate,
     .read = a_read, .write = a_write, .ioctl = a_ioctl, .poll = a_poll,
 };
 
