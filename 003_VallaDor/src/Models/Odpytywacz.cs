@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using ObslugaPuszki;
+using RejestryPuszki = ObslugaPuszki.RejestryPuszki;
 using ObslugaUrzadzenia;
 using UrzadzenieHID;
 using System.Threading;

@@ -46,7 +46,7 @@ namespace VallaDor.Models
                     Obiekt o = listaObiektow[i];
 
                     BaseFont blackbasefont_Obiekt = BaseFont.CreateFont("Helvetica-Bold", BaseFont.CP1250, BaseFont.EMBEDDED);
-                    iTextSharp.text.Font iTextSharpFont_Obiekt = new iTextSharp.text.Font(blackbasefont_Obiekt, 10, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.BLACK);
+                    iTextSharp.text.Font iTextSharpFont_Obiekt = new iTextSharp.text.Font(blackbasefont_Obiekt, 10, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black);
 
                     Paragraph p_obiekt = new Paragraph();
                     p_obiekt.Alignment = Element.ALIGN_LEFT;
@@ -133,14 +133,14 @@ namespace VallaDor.Models
             // headings and data render correctly. Every font in this class uses the same encoding
             // for that reason.
             BaseFont header = BaseFont.CreateFont("Helvetica-Bold", BaseFont.CP1250, BaseFont.EMBEDDED);
-            iTextSharp.text.Font iTextSharpFont_Heading = new iTextSharp.text.Font(header, 13, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.BLACK);
+            iTextSharp.text.Font iTextSharpFont_Heading = new iTextSharp.text.Font(header, 13, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black);
             Paragraph p_heading = new Paragraph();
             p_heading.Alignment = Element.ALIGN_LEFT;
             p_heading.Add(new Chunk(strHeader, iTextSharpFont_Heading));
             document.Add(p_heading);
 
             BaseFont site_header = BaseFont.CreateFont("Helvetica", BaseFont.CP1250, BaseFont.EMBEDDED);
-            iTextSharp.text.Font iTextSharpFont_Site = new iTextSharp.text.Font(site_header, 8, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.BLACK);
+            iTextSharp.text.Font iTextSharpFont_Site = new iTextSharp.text.Font(site_header, 8, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black);
             Paragraph p_site_header = new Paragraph();
             p_heading.Alignment = Element.ALIGN_LEFT;
             p_site_header.Add(new Chunk("                          www.producent.example", iTextSharpFont_Site));
@@ -160,17 +160,17 @@ namespace VallaDor.Models
             table.DefaultCell.Border = PdfPCell.NO_BORDER;
 
             BaseFont headerbasefont_numer = BaseFont.CreateFont("Helvetica-Bold", BaseFont.CP1250, BaseFont.EMBEDDED);
-            iTextSharp.text.Font iTextSharpFont_header_numer = new iTextSharp.text.Font(headerbasefont_numer, 10, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.BLACK);
+            iTextSharp.text.Font iTextSharpFont_header_numer = new iTextSharp.text.Font(headerbasefont_numer, 10, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black);
 
             PdfPCell cell_nazwa_naglowek = new PdfPCell();
             cell_nazwa_naglowek.Border = PdfPCell.NO_BORDER;
-            cell_nazwa_naglowek.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+            cell_nazwa_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
             cell_nazwa_naglowek.AddElement(new Chunk("Numer wjazdu", iTextSharpFont_header_numer));
             table.AddCell(cell_nazwa_naglowek);
 
             PdfPCell cell_opis_naglowek = new PdfPCell();
             cell_opis_naglowek.Border = PdfPCell.NO_BORDER;
-            cell_opis_naglowek.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+            cell_opis_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
             cell_opis_naglowek.AddElement(new Chunk("Nazwa wjazdu", iTextSharpFont_header_numer));
             table.AddCell(cell_opis_naglowek);
 
@@ -181,16 +181,16 @@ namespace VallaDor.Models
             {
                 Wjazd w = listaWjazdow[i];
                 BaseFont bf_numer = BaseFont.CreateFont("Helvetica", BaseFont.CP1250, BaseFont.EMBEDDED);
-                iTextSharp.text.Font iTextSharpFont_numer = new iTextSharp.text.Font(bf_numer, 10, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.BLACK);
+                iTextSharp.text.Font iTextSharpFont_numer = new iTextSharp.text.Font(bf_numer, 10, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black);
 
                 PdfPCell cell_numer = new PdfPCell();
                 PdfPCell cell_opis = new PdfPCell();
 
                 cell_numer.Border = PdfPCell.NO_BORDER;
-                cell_numer.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+                cell_numer.BackgroundColor = iTextSharp.text.BaseColor.White;
 
                 cell_opis.Border = PdfPCell.NO_BORDER;
-                cell_opis.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+                cell_opis.BackgroundColor = iTextSharp.text.BaseColor.White;
 
                 cell_numer.AddElement(new Chunk(w.Numer.ToString(), iTextSharpFont_numer));
                 cell_opis.AddElement(new Chunk(w.Opis, iTextSharpFont_numer));
@@ -248,47 +248,47 @@ namespace VallaDor.Models
             table.DefaultCell.Border = PdfPCell.NO_BORDER;
 
             BaseFont headerbasefont_naglowek = BaseFont.CreateFont("Helvetica-Bold", BaseFont.CP1250, BaseFont.EMBEDDED);
-            iTextSharp.text.Font iTextSharpFont_naglowek = new iTextSharp.text.Font(headerbasefont_naglowek, 8, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.BLACK);
+            iTextSharp.text.Font iTextSharpFont_naglowek = new iTextSharp.text.Font(headerbasefont_naglowek, 8, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black);
 
             PdfPCell cell_numer_naglowek = new PdfPCell();
             cell_numer_naglowek.Border = PdfPCell.NO_BORDER;
-            cell_numer_naglowek.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+            cell_numer_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
             cell_numer_naglowek.AddElement(new Chunk("L.p.", iTextSharpFont_naglowek));
             table.AddCell(cell_numer_naglowek);
 
             PdfPCell cell_data_naglowek = new PdfPCell();
             cell_data_naglowek.Border = PdfPCell.NO_BORDER;
-            cell_data_naglowek.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+            cell_data_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
             cell_data_naglowek.AddElement(new Chunk("Data", iTextSharpFont_naglowek));
             table.AddCell(cell_data_naglowek);
 
             PdfPCell cell_wydarzenie_Naglowek = new PdfPCell();
             cell_wydarzenie_Naglowek.Border = PdfPCell.NO_BORDER;
-            cell_wydarzenie_Naglowek.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+            cell_wydarzenie_Naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
             cell_wydarzenie_Naglowek.AddElement(new Chunk("Wydarzenie", iTextSharpFont_naglowek));
             table.AddCell(cell_wydarzenie_Naglowek);
 
             PdfPCell cell_typ_naglowek = new PdfPCell();
             cell_typ_naglowek.Border = PdfPCell.NO_BORDER;
-            cell_typ_naglowek.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+            cell_typ_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
             cell_typ_naglowek.AddElement(new Chunk("Typ pilota", iTextSharpFont_naglowek));
             table.AddCell(cell_typ_naglowek);
 
             PdfPCell cell_podpis_naglowek = new PdfPCell();
             cell_podpis_naglowek.Border = PdfPCell.NO_BORDER;
-            cell_podpis_naglowek.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+            cell_podpis_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
             cell_podpis_naglowek.AddElement(new Chunk("Podpis", iTextSharpFont_naglowek));
             table.AddCell(cell_podpis_naglowek);
 
             PdfPCell cell_obiekty_naglowek = new PdfPCell();
             cell_obiekty_naglowek.Border = PdfPCell.NO_BORDER;
-            cell_obiekty_naglowek.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+            cell_obiekty_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
             cell_obiekty_naglowek.AddElement(new Chunk("Obiekty", iTextSharpFont_naglowek));
             table.AddCell(cell_obiekty_naglowek);
 
             PdfPCell cell_dataWaznosci_naglowek = new PdfPCell();
             cell_dataWaznosci_naglowek.Border = PdfPCell.NO_BORDER;
-            cell_dataWaznosci_naglowek.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+            cell_dataWaznosci_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
             cell_dataWaznosci_naglowek.AddElement(new Chunk("Data ważności", iTextSharpFont_naglowek));
             table.AddCell(cell_dataWaznosci_naglowek);
 
@@ -309,35 +309,35 @@ namespace VallaDor.Models
                 LogData ld = logs[i];
 
                 BaseFont bf = BaseFont.CreateFont("Helvetica", BaseFont.CP1250, BaseFont.EMBEDDED);
-                iTextSharp.text.Font iTextSharpFont = new iTextSharp.text.Font(bf, 8, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.BLACK);
+                iTextSharp.text.Font iTextSharpFont = new iTextSharp.text.Font(bf, 8, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black);
 
                 PdfPCell cell_numer = new PdfPCell();
                 cell_numer.Border = PdfPCell.NO_BORDER;
-                cell_numer.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+                cell_numer.BackgroundColor = iTextSharp.text.BaseColor.White;
 
                 PdfPCell cell_data = new PdfPCell();
                 cell_data.Border = PdfPCell.NO_BORDER;
-                cell_data.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+                cell_data.BackgroundColor = iTextSharp.text.BaseColor.White;
 
                 PdfPCell cell_wydarzenie = new PdfPCell();
                 cell_wydarzenie.Border = PdfPCell.NO_BORDER;
-                cell_wydarzenie.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+                cell_wydarzenie.BackgroundColor = iTextSharp.text.BaseColor.White;
 
                 PdfPCell cell_typ = new PdfPCell();
                 cell_typ.Border = PdfPCell.NO_BORDER;
-                cell_typ.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+                cell_typ.BackgroundColor = iTextSharp.text.BaseColor.White;
 
                 PdfPCell cell_podpis = new PdfPCell();
                 cell_podpis.Border = PdfPCell.NO_BORDER;
-                cell_podpis.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+                cell_podpis.BackgroundColor = iTextSharp.text.BaseColor.White;
 
                 PdfPCell cell_obiekty = new PdfPCell();
                 cell_obiekty.Border = PdfPCell.NO_BORDER;
-                cell_obiekty.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+                cell_obiekty.BackgroundColor = iTextSharp.text.BaseColor.White;
 
                 PdfPCell cell_dataWaznosci = new PdfPCell();
                 cell_dataWaznosci.Border = PdfPCell.NO_BORDER;
-                cell_dataWaznosci.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+                cell_dataWaznosci.BackgroundColor = iTextSharp.text.BaseColor.White;
 
                 cell_numer.AddElement(new Chunk(lp.ToString(), iTextSharpFont));
                 cell_data.AddElement(new Chunk(ld.dateTime_View, iTextSharpFont));
@@ -378,41 +378,41 @@ namespace VallaDor.Models
             table.DefaultCell.Border = PdfPCell.NO_BORDER;
 
             BaseFont headerbasefont_naglowek = BaseFont.CreateFont("Helvetica-Bold", BaseFont.CP1250, BaseFont.EMBEDDED);
-            iTextSharp.text.Font iTextSharpFont_naglowek = new iTextSharp.text.Font(headerbasefont_naglowek, 8, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.BLACK);
+            iTextSharp.text.Font iTextSharpFont_naglowek = new iTextSharp.text.Font(headerbasefont_naglowek, 8, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black);
 
             PdfPCell cell_numer_naglowek = new PdfPCell();
             cell_numer_naglowek.Border = PdfPCell.NO_BORDER;
-            cell_numer_naglowek.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+            cell_numer_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
             cell_numer_naglowek.AddElement(new Chunk("L.p.", iTextSharpFont_naglowek));
             table.AddCell(cell_numer_naglowek);
 
             PdfPCell cell_data_naglowek = new PdfPCell();
             cell_data_naglowek.Border = PdfPCell.NO_BORDER;
-            cell_data_naglowek.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+            cell_data_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
             cell_data_naglowek.AddElement(new Chunk("Podpis", iTextSharpFont_naglowek));
             table.AddCell(cell_data_naglowek);
 
             PdfPCell cell_rozkaz_Naglowek = new PdfPCell();
             cell_rozkaz_Naglowek.Border = PdfPCell.NO_BORDER;
-            cell_rozkaz_Naglowek.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+            cell_rozkaz_Naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
             cell_rozkaz_Naglowek.AddElement(new Chunk("Opis", iTextSharpFont_naglowek));
             table.AddCell(cell_rozkaz_Naglowek);
 
             PdfPCell cell_opis_naglowek = new PdfPCell();
             cell_opis_naglowek.Border = PdfPCell.NO_BORDER;
-            cell_opis_naglowek.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+            cell_opis_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
             cell_opis_naglowek.AddElement(new Chunk("Utworzony", iTextSharpFont_naglowek));
             table.AddCell(cell_opis_naglowek);
 
             PdfPCell cell_wyslan_naglowek = new PdfPCell();
             cell_wyslan_naglowek.Border = PdfPCell.NO_BORDER;
-            cell_wyslan_naglowek.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+            cell_wyslan_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
             cell_wyslan_naglowek.AddElement(new Chunk("Ważność", iTextSharpFont_naglowek));
             table.AddCell(cell_wyslan_naglowek);
 
             PdfPCell cell_aktywny_naglowek = new PdfPCell();
             cell_aktywny_naglowek.Border = PdfPCell.NO_BORDER;
-            cell_aktywny_naglowek.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+            cell_aktywny_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
             cell_aktywny_naglowek.AddElement(new Chunk("Stan", iTextSharpFont_naglowek));
             table.AddCell(cell_aktywny_naglowek);
 
@@ -424,7 +424,7 @@ namespace VallaDor.Models
                 OdczytanyPilotOdbiornika ld = listaPilotow[i];
 
                 BaseFont bf = BaseFont.CreateFont("Helvetica", BaseFont.CP1250, BaseFont.EMBEDDED);
-                iTextSharp.text.Font iTextSharpFont = new iTextSharp.text.Font(bf, 8, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.BLACK);
+                iTextSharp.text.Font iTextSharpFont = new iTextSharp.text.Font(bf, 8, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black);
 
                 PdfPCell cell_numer = new PdfPCell();
                 PdfPCell cell_podpis = new PdfPCell();
@@ -434,22 +434,22 @@ namespace VallaDor.Models
                 PdfPCell cell_stan = new PdfPCell();
 
                 cell_numer.Border = PdfPCell.NO_BORDER;
-                cell_numer.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+                cell_numer.BackgroundColor = iTextSharp.text.BaseColor.White;
 
                 cell_podpis.Border = PdfPCell.NO_BORDER;
-                cell_podpis.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+                cell_podpis.BackgroundColor = iTextSharp.text.BaseColor.White;
 
                 cell_opis.Border = PdfPCell.NO_BORDER;
-                cell_opis.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+                cell_opis.BackgroundColor = iTextSharp.text.BaseColor.White;
 
                 cell_data.Border = PdfPCell.NO_BORDER;
-                cell_data.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+                cell_data.BackgroundColor = iTextSharp.text.BaseColor.White;
 
                 cell_waznosc.Border = PdfPCell.NO_BORDER;
-                cell_waznosc.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+                cell_waznosc.BackgroundColor = iTextSharp.text.BaseColor.White;
 
                 cell_stan.Border = PdfPCell.NO_BORDER;
-                cell_stan.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+                cell_stan.BackgroundColor = iTextSharp.text.BaseColor.White;
 
                 // The row number comes from the position after sorting, not from the pilot's
                 // position in the caller's list.
@@ -526,41 +526,41 @@ namespace VallaDor.Models
             table.DefaultCell.Border = PdfPCell.NO_BORDER;
 
             BaseFont headerbasefont_naglowek = BaseFont.CreateFont("Helvetica-Bold", BaseFont.CP1250, BaseFont.EMBEDDED);
-            iTextSharp.text.Font iTextSharpFont_naglowek = new iTextSharp.text.Font(headerbasefont_naglowek, 8, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.BLACK);
+            iTextSharp.text.Font iTextSharpFont_naglowek = new iTextSharp.text.Font(headerbasefont_naglowek, 8, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black);
 
             PdfPCell cell_numer_naglowek = new PdfPCell();
             cell_numer_naglowek.Border = PdfPCell.NO_BORDER;
-            cell_numer_naglowek.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+            cell_numer_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
             cell_numer_naglowek.AddElement(new Chunk("L.p.", iTextSharpFont_naglowek));
             table.AddCell(cell_numer_naglowek);
 
             PdfPCell cell_typPilota_naglowek = new PdfPCell();
             cell_typPilota_naglowek.Border = PdfPCell.NO_BORDER;
-            cell_typPilota_naglowek.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+            cell_typPilota_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
             cell_typPilota_naglowek.AddElement(new Chunk("Typ pilota", iTextSharpFont_naglowek));
             table.AddCell(cell_typPilota_naglowek);
 
             PdfPCell cell_podpisPilota_naglowek = new PdfPCell();
             cell_podpisPilota_naglowek.Border = PdfPCell.NO_BORDER;
-            cell_podpisPilota_naglowek.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+            cell_podpisPilota_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
             cell_podpisPilota_naglowek.AddElement(new Chunk("Podpis", iTextSharpFont_naglowek));
             table.AddCell(cell_podpisPilota_naglowek);
 
             PdfPCell cell_opisPilota_naglowek = new PdfPCell();
             cell_opisPilota_naglowek.Border = PdfPCell.NO_BORDER;
-            cell_opisPilota_naglowek.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+            cell_opisPilota_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
             cell_opisPilota_naglowek.AddElement(new Chunk("Opis", iTextSharpFont_naglowek));
             table.AddCell(cell_opisPilota_naglowek);
 
             PdfPCell cell_NrSeryjnyPilota_Naglowek = new PdfPCell();
             cell_NrSeryjnyPilota_Naglowek.Border = PdfPCell.NO_BORDER;
-            cell_NrSeryjnyPilota_Naglowek.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+            cell_NrSeryjnyPilota_Naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
             cell_NrSeryjnyPilota_Naglowek.AddElement(new Chunk("Utworzony", iTextSharpFont_naglowek));
             table.AddCell(cell_NrSeryjnyPilota_Naglowek);
 
             PdfPCell cell_Data_naglowek = new PdfPCell();
             cell_Data_naglowek.Border = PdfPCell.NO_BORDER;
-            cell_Data_naglowek.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+            cell_Data_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
             cell_Data_naglowek.AddElement(new Chunk("Ważność", iTextSharpFont_naglowek));
             table.AddCell(cell_Data_naglowek);
 
@@ -574,7 +574,7 @@ namespace VallaDor.Models
                 PilotData ld = listaPilotow[i];
 
                 BaseFont bf = BaseFont.CreateFont("Helvetica", BaseFont.CP1250, BaseFont.EMBEDDED);
-                iTextSharp.text.Font iTextSharpFont = new iTextSharp.text.Font(bf, 8, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.BLACK);
+                iTextSharp.text.Font iTextSharpFont = new iTextSharp.text.Font(bf, 8, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black);
 
                 PdfPCell cell_lp = new PdfPCell();
                 PdfPCell cell_typPilota = new PdfPCell();
@@ -584,22 +584,22 @@ namespace VallaDor.Models
                 PdfPCell cell_Data = new PdfPCell();
 
                 cell_lp.Border = PdfPCell.NO_BORDER;
-                cell_lp.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+                cell_lp.BackgroundColor = iTextSharp.text.BaseColor.White;
 
                 cell_typPilota.Border = PdfPCell.NO_BORDER;
-                cell_typPilota.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+                cell_typPilota.BackgroundColor = iTextSharp.text.BaseColor.White;
 
                 cell_podpisPilota.Border = PdfPCell.NO_BORDER;
-                cell_podpisPilota.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+                cell_podpisPilota.BackgroundColor = iTextSharp.text.BaseColor.White;
 
                 cell_opisPilota.Border = PdfPCell.NO_BORDER;
-                cell_opisPilota.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+                cell_opisPilota.BackgroundColor = iTextSharp.text.BaseColor.White;
 
                 cell_NrSeryjnyPilota.Border = PdfPCell.NO_BORDER;
-                cell_NrSeryjnyPilota.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+                cell_NrSeryjnyPilota.BackgroundColor = iTextSharp.text.BaseColor.White;
 
                 cell_Data.Border = PdfPCell.NO_BORDER;
-                cell_Data.BackgroundColor = iTextSharp.text.BaseColor.WHITE;
+                cell_Data.BackgroundColor = iTextSharp.text.BaseColor.White;
 
                 cell_lp.AddElement(new Chunk((i + 1).ToString(), iTextSharpFont));
                 cell_typPilota.AddElement(new Chunk(ld.typPilotaEnum_View,iTextSharpFont));

@@ -5,6 +5,7 @@ using System.Threading;
 using UrzadzenieHID;
 using WspolneKlasy;
 using ObslugaPuszki;
+using RejestryPuszki = ObslugaPuszki.RejestryPuszki;
 using ObslugaUrzadzenia;
 
 namespace VallaDor.Models

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows.Input;
 using System.Windows.Media;
 using VallaDor;
-using ObslugaUrzadzeniaWindows;
 
 namespace VallaDor.ViewModels
 {

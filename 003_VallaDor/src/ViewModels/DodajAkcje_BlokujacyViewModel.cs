@@ -6,7 +6,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using VallaDor;
-using ObslugaUrzadzeniaWindows;
 
 namespace VallaDor.ViewModels
 {

@@ -15,6 +15,7 @@ namespace VallaDor.Views
         {
             InitializeComponent();
             this.DataContext = new ManufacturerKeyViewModel(eventHandler);
+            ((System.ComponentModel.INotifyPropertyChanged)DataContext).PropertyChanged += (s, e) => { if (e.PropertyName == "CloseWindow") Dispatcher.BeginInvoke(new Action(Close)); };
         }
 
         private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using ObslugaUrzadzeniaHID;
 using VallaDor.ViewModels;
 
 namespace VallaDor.Views
@@ -26,6 +25,7 @@ namespace VallaDor.Views
             closeEvent = new EventHandler(data.Close);
 
             this.DataContext = data;
+            ((System.ComponentModel.INotifyPropertyChanged)DataContext).PropertyChanged += (s, e) => { if (e.PropertyName == "CloseWindow") Dispatcher.BeginInvoke(new Action(Close)); };
         }
 
         private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using ObslugaUrzadzeniaHID;
 using VallaDor.ViewModels;
 using VallaDor.Models;
 
@@ -19,6 +18,7 @@ namespace VallaDor.Views
             InitializeComponent();
 
             this.DataContext = new SelectObiektViewModel(eventHandler, lista);
+            ((System.ComponentModel.INotifyPropertyChanged)DataContext).PropertyChanged += (s, e) => { if (e.PropertyName == "CloseWindow") Dispatcher.BeginInvoke(new Action(Close)); };
         }
 
         /// <summary>
@@ -30,6 +30,7 @@ namespace VallaDor.Views
             InitializeComponent();
 
             this.DataContext = new SelectObiektViewModel(eventHandler, lista, obiekt, wjazd);
+            ((System.ComponentModel.INotifyPropertyChanged)DataContext).PropertyChanged += (s, e) => { if (e.PropertyName == "CloseWindow") Dispatcher.BeginInvoke(new Action(Close)); };
         }
 
         private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using ObslugaUrzadzeniaHID;
 using VallaDor.ViewModels;
 
 using VallaDor.Models;
@@ -19,6 +18,7 @@ namespace VallaDor.Views
             InitializeComponent();
 
             this.DataContext = new WpiszNrWjazduViewModel(eventHandler);
+            ((System.ComponentModel.INotifyPropertyChanged)DataContext).PropertyChanged += (s, e) => { if (e.PropertyName == "CloseWindow") Dispatcher.BeginInvoke(new Action(Close)); };
         }
 
         private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

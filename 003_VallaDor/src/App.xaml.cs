@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace VallaDor
+{
+    public partial class App : Application
+    {
+    }
+}
