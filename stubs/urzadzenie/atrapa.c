@@ -141,10 +141,9 @@ static int nadaj(const unsigned char *p, int n, unsigned char *odp)
         if (n != 11 || p[0] != 0x01 || crc8(p, 10) != p[10]) { printf("radio: ramka HCS odrzucona\n"); return -1; }
         for (int i = 0; i < liczba_urzadzen; i++) {
             struct urzadzenie *u = &urzadzenia[i];
-            if (u->spi && pasuje(p + 1, u->id, 4) && pasuje(p + 5, u->klasa, 2)) {
+            if (u->spi && !u->obudzone && pasuje(p + 1, u->id, 4) && pasuje(p + 5, u->klasa, 2)) {
                 u->obudzone = 1;
                 u->slot = rand() & 0xFF;
-                u->potwierdzone = 0;
                 wypisz("radio: obudzone", u->id, 4);
             }
         }
