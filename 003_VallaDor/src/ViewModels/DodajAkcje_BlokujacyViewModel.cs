@@ -73,8 +73,8 @@ namespace VallaDor.ViewModels
             {
                 Selected_CanSubmitValue = false;
             }
-
-            Selected_CanSubmitValue = true;
+            else
+                Selected_CanSubmitValue = true;
         }
 
         public ICommand SelectedCommand { get; private set; }
