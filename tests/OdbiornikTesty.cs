@@ -12,7 +12,8 @@ using Xunit.Sdk;
 namespace Testy
 {
     /// <summary>
-    /// Testy w kolejności nazw: szukanie budzi wszystkie odbiorniki, więc test budzenia idzie przed nim.
+    /// Testy w kolejności nazw: szukanie (B) budzi wszystkie odbiorniki, więc test budzenia (A) idzie przed nim,
+    /// a C korzysta z odbiornika obudzonego przez B.
     /// </summary>
     public class WgNazwy : ITestCaseOrderer
     {
@@ -56,6 +57,22 @@ namespace Testy
             Assert.True(koniec.WaitOne(120000));
             Assert.Equal(PoszukiwaczUrzadzenErrorCode.None, poszukiwacz.ErrorCode);
             Assert.Equal(new[] { "0A-0B-0C-0F" }, znalezione);
+        }
+
+        [Fact]
+        public void C_Przeslij_i_ZapiszNazwe_zapisuja_wjazd_i_nazwe_ktore_odbiornik_oddaje()
+        {
+            byte[] id = { 0x0A, 0x0B, 0x0C, 0x0F };
+            var odbiornik = new Odbiornik(id, new byte[0]) { NazwaNew = "Brama wschodnia" };
+            odbiornik.Wjazd.Obiekt = new Obiekt { Numer = 300 };
+            odbiornik.Wjazd.Wjazd = new Wjazd { Numer = 7 };
+            Assert.Equal(RezultatFunkcji.Powodzenie, odbiornik.Przeslij(atrapa.Puszka));
+            Assert.Equal(RezultatFunkcji.Powodzenie, odbiornik.ZapiszNazwe(atrapa.Puszka));
+
+            var odczytany = new Odbiornik(id, new byte[0]);
+            Assert.Equal(RezultatFunkcji.Powodzenie, odczytany.OdczytajNumerObiektuIWjazdu(atrapa.Puszka));
+            Assert.Equal(RezultatFunkcji.Powodzenie, odczytany.OdczytajNazwe(atrapa.Puszka));
+            Assert.Equal("300/7 Brama wschodnia     ", odczytany.Wjazd.Obiekt.Numer + "/" + odczytany.Wjazd.Wjazd.Numer + " " + odczytany.Nazwa);
         }
     }
 }
