@@ -74,5 +74,18 @@ namespace Testy
             Assert.Equal(RezultatFunkcji.Powodzenie, odczytany.OdczytajNazwe(atrapa.Puszka));
             Assert.Equal("300/7 Brama wschodnia     ", odczytany.Wjazd.Obiekt.Numer + "/" + odczytany.Wjazd.Wjazd.Numer + " " + odczytany.Nazwa);
         }
+
+        [Fact]
+        public void D_UstawPin_zmienia_PIN_ktory_SprawdzPin_przyjmuje()
+        {
+            byte[] id = { 0x0A, 0x0B, 0x0C, 0x0F };
+            var odbiornik = new Odbiornik(id, new byte[0]) { PINnew = new byte[] { 5, 6, 7, 8 } };
+            Assert.Equal(RezultatFunkcji.Powodzenie, odbiornik.UstawPin(atrapa.Puszka));
+
+            var zeStarymPinem = new Odbiornik(id, new byte[0]);
+            Assert.False(zeStarymPinem.SprawdzPin(atrapa.Puszka));
+            Assert.Equal(RezultatFunkcji.Blad, zeStarymPinem.UstawPin(atrapa.Puszka));
+            Assert.True(odbiornik.SprawdzPin(atrapa.Puszka));
+        }
     }
 }

@@ -99,6 +99,8 @@ static void wczytaj_urzadzenia(const char *plik)
         memset(u->pamiec + 1, ' ', 20); /* nazwa w rejestrach 1..20 */
         memcpy(u->pamiec + 1, nazwa, strlen(nazwa) < 20 ? strlen(nazwa) : 20);
         memcpy(u->pamiec + 68, u->nip, 5); /* NIP w rejestrach 68..72 */
+        u->pamiec[29] = 0x21; /* PIN 1,2,3,4 w półbajtach, rejestry SetPIN 29..30 */
+        u->pamiec[30] = 0x43;
         printf("urzadzenie %s: klasa %s ID %s NIP %s wersja %s %s\n", nazwa, k, id, nip, w, spi ? "spi" : "czuwa");
         liczba_urzadzen++;
     }
@@ -180,7 +182,10 @@ static int nadaj(const unsigned char *p, int n, unsigned char *odp)
             return 7;
         case 4: /* Zapisz: [adres LSB, MSB][dane] */
             if (n < 9 || adres + n - 9 > PAMIEC) return -1;
-            memcpy(u->pamiec + adres, p + 9, n - 9);
+            if (adres == 21 && n == 11) /* CheckPIN: rejestr 0 różny od zera, gdy PIN się zgadza */
+                u->pamiec[0] = memcmp(p + 9, u->pamiec + 29, 2) == 0;
+            else if (adres != 29 || u->pamiec[0]) /* SetPIN tylko po podaniu dobrego PIN */
+                memcpy(u->pamiec + adres, p + 9, n - 9);
             memcpy(odp + 6, p + 6, 3);
             return 9;
         case 5: /* Odczytaj: [adres LSB, MSB][liczba] */
