@@ -47,8 +47,7 @@ namespace ObslugaPuszki
         /// </summary>
         public static RezultatFunkcji WyslijPakietNACK(HumanInterfaceDevice myDevice, byte[] pakiet)
         {
-            byte[] odpowiedz;
-            return Wymiana(myDevice, KomendaPuszki.WyslijPakiet, pakiet, out odpowiedz);
+            return Wymiana(myDevice, KomendaPuszki.WyslijPakiet, pakiet);
         }
 
         /// <summary>
@@ -65,8 +64,7 @@ namespace ObslugaPuszki
 
         public static RezultatFunkcji ResetujRadio(HumanInterfaceDevice myDevice)
         {
-            byte[] odpowiedz;
-            return Wymiana(myDevice, KomendaPuszki.ResetujRadio, new byte[0], out odpowiedz);
+            return Wymiana(myDevice, KomendaPuszki.ResetujRadio, new byte[0]);
         }
 
         /// <summary>
@@ -78,10 +76,15 @@ namespace ObslugaPuszki
             for (int i = 0; i < ustawienia.Length && rezultat == RezultatFunkcji.Powodzenie; i += MaksymalnieDanych / 2)
             {
                 byte[] dane = ustawienia.Skip(i).Take(MaksymalnieDanych / 2).SelectMany(u => new byte[] { u.Adres, u.Wartosc }).ToArray();
-                byte[] odpowiedz;
-                rezultat = Wymiana(myDevice, KomendaPuszki.UstawRejestryRadia, dane, out odpowiedz);
+                rezultat = Wymiana(myDevice, KomendaPuszki.UstawRejestryRadia, dane);
             }
             return rezultat;
+        }
+
+        internal static RezultatFunkcji Wymiana(HumanInterfaceDevice myDevice, KomendaPuszki komenda, byte[] dane)
+        {
+            byte[] odpowiedz;
+            return Wymiana(myDevice, komenda, dane, out odpowiedz);
         }
 
         internal static RezultatFunkcji Wymiana(HumanInterfaceDevice myDevice, KomendaPuszki komenda, byte[] dane, out byte[] odpowiedz)

@@ -8,8 +8,7 @@ namespace ObslugaPuszki
     {
         public static RezultatFunkcji ZmienRadio(HumanInterfaceDevice myDevice, Radio radio)
         {
-            byte[] odpowiedz;
-            return FunkcjePuszki.Wymiana(myDevice, FunkcjePuszki.KomendaPuszki.ZmienRadio, new byte[] { (byte)radio }, out odpowiedz);
+            return FunkcjePuszki.Wymiana(myDevice, FunkcjePuszki.KomendaPuszki.ZmienRadio, new byte[] { (byte)radio });
         }
 
         /// <summary>
@@ -17,20 +16,17 @@ namespace ObslugaPuszki
         /// </summary>
         public static RezultatFunkcji ZmienTimeOut(HumanInterfaceDevice myDevice, ushort timeOut_ms)
         {
-            byte[] odpowiedz;
-            return FunkcjePuszki.Wymiana(myDevice, FunkcjePuszki.KomendaPuszki.ZmienTimeOut, new byte[] { (byte)timeOut_ms, (byte)(timeOut_ms >> 8) }, out odpowiedz);
+            return FunkcjePuszki.Wymiana(myDevice, FunkcjePuszki.KomendaPuszki.ZmienTimeOut, new byte[] { (byte)timeOut_ms, (byte)(timeOut_ms >> 8) });
         }
 
         public static RezultatFunkcji WlaczSzyfrowanieTransmisji(HumanInterfaceDevice myDevice, byte[] seed)
         {
-            byte[] odpowiedz;
-            return FunkcjePuszki.Wymiana(myDevice, FunkcjePuszki.KomendaPuszki.WlaczSzyfrowanie, seed, out odpowiedz);
+            return FunkcjePuszki.Wymiana(myDevice, FunkcjePuszki.KomendaPuszki.WlaczSzyfrowanie, seed);
         }
 
         public static RezultatFunkcji WylaczSzyfrowanieTransmisji(HumanInterfaceDevice myDevice)
         {
-            byte[] odpowiedz;
-            return FunkcjePuszki.Wymiana(myDevice, FunkcjePuszki.KomendaPuszki.WylaczSzyfrowanie, new byte[0], out odpowiedz);
+            return FunkcjePuszki.Wymiana(myDevice, FunkcjePuszki.KomendaPuszki.WylaczSzyfrowanie, new byte[0]);
         }
     }
 }
