@@ -218,7 +218,7 @@ namespace VallaDor.Models
                     byte[] nip2 = new byte[5] { 0, 0, 0, 0, 0 };
                     byte[] nip3 = new byte[5] { 0xff, 0xff, 0xff, 0xff, 0xff };
                     Array.Copy(DaneOdbiornika, 4, nip, 0, 5);
-                    if (!nip.SequenceEqual(NIP) && !nip.SequenceEqual(nip2) || nip.SequenceEqual(nip3))
+                    if (nip.SequenceEqual(NIP) || nip.SequenceEqual(nip2) || nip.SequenceEqual(nip3))
                     {
                         
                         byte[] ack_data = new byte[] { Odbiornik.Klasa[0], Odbiornik.Klasa[1], DaneOdbiornika[0], DaneOdbiornika[1], DaneOdbiornika[2], DaneOdbiornika[3] };
