@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using UrzadzenieHID;
@@ -11,12 +12,13 @@ using Xunit;
 namespace Testy
 {
     /// <summary>
-    /// Uruchamia atrapę urządzeń (stubs/urzadzenie/atrapa) w /tmp/hidstub z danymi testowymi i łączy się z puszką.
+    /// Uruchamia atrapę urządzeń (stubs/urzadzenie/atrapa) w /tmp/hidstub z kopią danych testowych i łączy się z puszką.
     /// Testy trzeba uruchomić z LD_LIBRARY_PATH wskazującym stubs/urzadzenie (atrapa libudev.so.1).
     /// </summary>
     public class Atrapa : IDisposable
     {
         public const string Katalog = "/tmp/hidstub";
+        public static readonly string PlikDanych = Path.Combine(Path.GetTempPath(), "urzadzenia_testowe.txt");
         public static readonly string Repozytorium = ZnajdzRepozytorium();
         private readonly Process demon;
         private readonly StringBuilder wyjscie = new StringBuilder();
@@ -26,8 +28,8 @@ namespace Testy
         public Atrapa()
         {
             Directory.CreateDirectory(Katalog);
-            demon = Process.Start(new ProcessStartInfo(Path.Combine(Repozytorium, "stubs/urzadzenie/atrapa"),
-                Katalog + " " + Path.Combine(Repozytorium, "tests/urzadzenia_testowe.txt"))
+            File.Copy(Path.Combine(Repozytorium, "tests/urzadzenia_testowe.txt"), PlikDanych, true);
+            demon = Process.Start(new ProcessStartInfo(Path.Combine(Repozytorium, "stubs/urzadzenie/atrapa"), Katalog + " " + PlikDanych)
             { UseShellExecute = false, RedirectStandardOutput = true });
             demon.OutputDataReceived += (s, e) => { lock (wyjscie) wyjscie.AppendLine(e.Data); };
             demon.BeginOutputReadLine();
@@ -38,6 +40,14 @@ namespace Testy
         }
 
         public string Wyjscie { get { lock (wyjscie) return wyjscie.ToString(); } }
+
+        /// <summary>
+        /// Kładzie na programatorze pilota 27 MHz o podanym ID ("-": żadnego), jak użytkownik w pliku danych
+        /// </summary>
+        public void PolozNaProgramatorze(string id)
+        {
+            File.WriteAllLines(PlikDanych, File.ReadAllLines(PlikDanych).Select(l => l.StartsWith("programator ") ? "programator " + id : l));
+        }
 
         public void Dispose()
         {

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -44,7 +46,7 @@ namespace Testy
         }
 
         [Fact]
-        public void B_PoszukiwaczUrzadzen_znajduje_odbiornik_bez_NIP()
+        public void B_PoszukiwaczUrzadzen_znajduje_odbiorniki_z_naszym_pustym_albo_FF_NIP_a_nie_z_obcym()
         {
             var znalezione = new List<string>();
             var koniec = new ManualResetEvent(false);
@@ -56,7 +58,7 @@ namespace Testy
 
             Assert.True(koniec.WaitOne(120000));
             Assert.Equal(PoszukiwaczUrzadzenErrorCode.None, poszukiwacz.ErrorCode);
-            Assert.Equal(new[] { "0A-0B-0C-0F" }, znalezione);
+            Assert.Equal(new[] { "0A-0B-0C-0E", "0A-0B-0C-0F", "0A-0B-0C-10" }, znalezione.OrderBy(id => id));
         }
 
         [Fact]
@@ -86,6 +88,67 @@ namespace Testy
             Assert.False(zeStarymPinem.SprawdzPin(atrapa.Puszka));
             Assert.Equal(RezultatFunkcji.Blad, zeStarymPinem.UstawPin(atrapa.Puszka));
             Assert.True(odbiornik.SprawdzPin(atrapa.Puszka));
+        }
+
+        private Odbiornik ObudzonaFurtka()
+        {
+            var odbiornik = new Odbiornik(new byte[] { 0x0A, 0x0B, 0x0C, 0x10 }, new byte[0]);
+            Assert.True(new Odpytywacz().PobudzUrzadzenie(odbiornik));
+            return odbiornik;
+        }
+
+        /// <summary>
+        /// Jak lista pilotów odbiornika: WczytajKolejnegoPilota aż do pustego miejsca
+        /// </summary>
+        private List<OdczytanyPilotOdbiornika> WczytajPiloty(Odbiornik odbiornik)
+        {
+            var lista = new List<OdczytanyPilotOdbiornika>();
+            OdczytanyPilotOdbiornika pilot;
+            while (odbiornik.WczytajKolejnegoPilota(atrapa.Puszka, out pilot) == RezultatFunkcji.Pomyslnie)
+                lista.Add(pilot);
+            odbiornik.ListaPilotow = new ObservableCollection<OdczytanyPilotOdbiornika>(lista);
+            return lista;
+        }
+
+        [Fact]
+        public void E_WczytajKolejnegoPilota_oddaje_piloty_odbiornika_z_pliku_atrapy()
+        {
+            var piloty = WczytajPiloty(ObudzonaFurtka());
+
+            Assert.Equal(new[]
+            {
+                "20-1C-88-00 Kowalski Mieszkanie 12 " + new DateTime(2027, 3, 15).ToShortDateString() + " Odblokowany",
+                "21-1C-88-00 Serwis Pilot serwisowy Brak Zablokowany",
+                "22-1C-88-00  Garaz Brak Odblokowany",
+            }, piloty.Select(p => p.Serial + " " + p.Podpis + " " + p.Opis + " " + p.DataWaznosci + " " + p.IsBlocked_String));
+        }
+
+        [Fact]
+        public void F_Opis_grupa_i_blokada_pilota_zmienione_w_odbiorniku()
+        {
+            var odbiornik = ObudzonaFurtka();
+            var piloty = WczytajPiloty(odbiornik);
+
+            Assert.Equal(RezultatFunkcji.Pomyslnie, odbiornik.AktualizujOpisPilota(atrapa.Puszka, piloty[1], "Serwis bramy"));
+            Assert.Equal(RezultatFunkcji.Pomyslnie, odbiornik.AktualizujGrupePilota(atrapa.Puszka, piloty[1], 5));
+            Assert.Equal(RezultatFunkcji.Pomyslnie, odbiornik.AktualizujBlokadePilota(atrapa.Puszka, piloty[0], true));
+
+            piloty = WczytajPiloty(odbiornik);
+            Assert.Equal("Serwis bramy", piloty[1].Opis);
+            Assert.True(piloty[0].IsBlocked);
+            Assert.Contains("komenda specjalna 13 pilot 1: grupa 5", atrapa.Wyjscie);
+        }
+
+        [Fact]
+        public void G_UsunPilota_usuwa_go_z_odbiornika_i_z_listy()
+        {
+            var odbiornik = ObudzonaFurtka();
+            var usuwany = WczytajPiloty(odbiornik)[2];
+
+            Assert.Equal(RezultatFunkcji.Pomyslnie, odbiornik.UsunPilota(atrapa.Puszka, usuwany));
+
+            Assert.DoesNotContain(usuwany, odbiornik.ListaPilotow);
+            Assert.Equal(new[] { "20-1C-88-00", "21-1C-88-00" }, WczytajPiloty(odbiornik).Select(p => p.Serial));
         }
     }
 }

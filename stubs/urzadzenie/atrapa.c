@@ -8,6 +8,9 @@
  *                 ("ID klawisz bateria kanal", np. "0A0B0C0D 5 0 1") staje się jednym raportem wejściowym,
  *   przyciski   - wejście dla przywoływacza,
  *   devices     - opis urządzeń dla atrapy libudev.so.1 (libudev_atrapa.c).
+ * Odbiorniki mają piloty zarejestrowane z pliku danych i wykonują komendy specjalne (Zapisz pod adresem
+ * 0xFFFF). Piloty 27 MHz z pliku danych odpowiadają w trybie bootloadera, gdy puszka ma radio 27 MHz;
+ * który z nich leży na programatorze, atrapa czyta z pliku danych przy każdej paczce budzącej.
  * Wypisuje po jednej linii dla każdego obsłużonego raportu i pakietu.
  * Użycie: atrapa <katalog_montowania> <plik_urzadzen>
  */
@@ -48,15 +51,30 @@ static const char *opis_urzadzen =
     "hidraw1\t04d8\t55ab\t0100\t0002\tBrirazo s. j.\tPrzywolywacz\n";
 static pthread_mutex_t blokada = PTHREAD_MUTEX_INITIALIZER;
 
+/* Strona pilota zarejestrowanego w odbiorniku (60 bajtów, układ z Odbiornik.WczytajKolejnegoPilota) */
+#define STRONA 60
+enum { S_SERIAL = 0, S_PODPIS = 4, S_OPIS = 20, S_TYP = 52, S_GRUPA = 53, S_WAZNOSC = 54, S_BLOKADA = 56, S_SEKTOR = 57, S_POZYCJA = 59 };
+
 /* Urządzenie radiowe z pliku danych */
 struct urzadzenie {
     unsigned char klasa[2], id[4], nip[5], wersja[2];
     int spi, obudzone, slot, potwierdzone;
     unsigned char transakcja[3], potwierdzona_transakcja[3];
     unsigned char pamiec[PAMIEC];
+    unsigned char piloty[16][STRONA];
+    int liczba_pilotow, kursor;
 };
 static struct urzadzenie urzadzenia[32];
 static int liczba_urzadzen;
+
+/* Pilot 27 MHz z pliku danych: ID z odpowiedzi READ_ID, liczba klawiszy i pamięć EEPROM */
+struct pilot27 {
+    unsigned char id[2], eeprom[PAMIEC];
+    int klawisze;
+};
+static struct pilot27 piloty27[8];
+static int liczba_pilotow27, pilot_w_bootloaderze = -1;
+static const char *plik_danych;
 
 /* Stan puszki */
 static int radio, timeout_ms = 50, szyfrowanie, licznik_przywolywacza;
@@ -81,6 +99,70 @@ static int hex(const char *s, unsigned char *wynik, int n)
     return 1;
 }
 
+/* Liczba pilotów w rejestrach 27..28 odbiornika (LiczbaZarejestrowanychPilotow) */
+static void policz_piloty(struct urzadzenie *u)
+{
+    u->pamiec[27] = (unsigned char)u->liczba_pilotow;
+    u->pamiec[28] = (unsigned char)(u->liczba_pilotow >> 8);
+}
+
+/* Linia "pilot serial typ ważność podpis grupa blokada opis" pod odbiornikiem: jego zarejestrowany pilot */
+static void wczytaj_pilota(struct urzadzenie *u, const char *linia)
+{
+    char serial[16], waznosc[16], podpis[32], opis[64] = "";
+    unsigned typ, grupa, blokada, d, m, r;
+    unsigned char *s = u->piloty[u->liczba_pilotow];
+    if (u->liczba_pilotow == 16 || sscanf(linia, "pilot %15s %u %15s %31s %u %u %63[^\n]", serial, &typ, waznosc, podpis, &grupa, &blokada, opis) < 6
+        || !hex(serial, s + S_SERIAL, 4)) {
+        printf("zla linia pilota: %s", linia);
+        return;
+    }
+    memset(s + S_PODPIS, 0, STRONA - S_PODPIS);
+    if (strcmp(podpis, "-") != 0) memcpy(s + S_PODPIS, podpis, strlen(podpis) < 16 ? strlen(podpis) : 16);
+    memcpy(s + S_OPIS, opis, strlen(opis) < 32 ? strlen(opis) : 32);
+    s[S_TYP] = (unsigned char)typ;
+    s[S_GRUPA] = (unsigned char)grupa;
+    if (sscanf(waznosc, "%u.%u.%u", &d, &m, &r) == 3) { /* miesiąc i rok od 2018 w bajcie 54, dzień w 55 */
+        s[S_WAZNOSC] = (unsigned char)(m << 4 | ((r - 2018) & 0x0F));
+        s[S_WAZNOSC + 1] = (unsigned char)d;
+    }
+    s[S_BLOKADA] = blokada ? 0x00 : 0xFF;
+    s[S_SEKTOR] = (unsigned char)(u->liczba_pilotow / 8);
+    s[S_POZYCJA] = (unsigned char)(u->liczba_pilotow % 8);
+    u->liczba_pilotow++;
+    policz_piloty(u);
+}
+
+/* Linia "pilot27 ID klawisze [NIP]": pilot 27 MHz z pustą pamięcią EEPROM (0xFF), NIP pod adresem 0xE0 */
+static void wczytaj_pilota27(const char *linia)
+{
+    char id[16], nip[16] = "";
+    struct pilot27 *p = &piloty27[liczba_pilotow27];
+    memset(p->eeprom, 0xFF, PAMIEC);
+    if (liczba_pilotow27 == 8 || sscanf(linia, "pilot27 %15s %d %15s", id, &p->klawisze, nip) < 2 || !hex(id, p->id, 2)
+        || (nip[0] && !hex(nip, p->eeprom + 0xE0, 5))) {
+        printf("zla linia pilota 27 MHz: %s", linia);
+        return;
+    }
+    printf("pilot 27 MHz %s: %d klawisze, NIP %s\n", id, p->klawisze, nip[0] ? nip : "brak");
+    liczba_pilotow27++;
+}
+
+/* Który pilot 27 MHz leży na programatorze: linia "programator ID" pliku danych (brak linii albo "-": żaden) */
+static int pilot_na_programatorze(void)
+{
+    FILE *f = fopen(plik_danych, "r");
+    char linia[256], id[16];
+    unsigned char b[2];
+    int wynik = -1;
+    while (f && fgets(linia, sizeof linia, f))
+        if (sscanf(linia, "programator %15s", id) == 1 && hex(id, b, 2))
+            for (int i = 0; i < liczba_pilotow27; i++)
+                if (memcmp(piloty27[i].id, b, 2) == 0) wynik = i;
+    if (f) fclose(f);
+    return wynik;
+}
+
 /* Linia pliku: klasa ID NIP wersja spi nazwa, np. "0300 0A0B0C0D 1234567890 0103 1 Brama" */
 static void wczytaj_urzadzenia(const char *plik)
 {
@@ -88,9 +170,12 @@ static void wczytaj_urzadzenia(const char *plik)
     char linia[256], k[8], id[16], nip[16], w[8], nazwa[64];
     int spi;
     if (!f) { perror(plik); exit(1); }
+    plik_danych = plik;
     while (fgets(linia, sizeof linia, f) && liczba_urzadzen < 32) {
         struct urzadzenie *u = &urzadzenia[liczba_urzadzen];
         nazwa[0] = 0;
+        if (strncmp(linia, "pilot ", 6) == 0 && liczba_urzadzen > 0) { wczytaj_pilota(u - 1, linia); continue; }
+        if (strncmp(linia, "pilot27 ", 8) == 0) { wczytaj_pilota27(linia); continue; }
         if (linia[0] == '#' || sscanf(linia, "%7s %15s %15s %7s %d %63[^\n]", k, id, nip, w, &spi, nazwa) < 5) continue;
         if (!hex(k, u->klasa, 2) || !hex(id, u->id, 4) || !hex(nip, u->nip, 5) || !hex(w, u->wersja, 2)) continue;
         u->spi = spi;
@@ -101,6 +186,7 @@ static void wczytaj_urzadzenia(const char *plik)
         memcpy(u->pamiec + 68, u->nip, 5); /* NIP w rejestrach 68..72 */
         u->pamiec[29] = 0x21; /* PIN 1,2,3,4 w półbajtach, rejestry SetPIN 29..30 */
         u->pamiec[30] = 0x43;
+        u->kursor = -1;
         printf("urzadzenie %s: klasa %s ID %s NIP %s wersja %s %s\n", nazwa, k, id, nip, w, spi ? "spi" : "czuwa");
         liczba_urzadzen++;
     }
@@ -134,11 +220,98 @@ static int pasuje(const unsigned char *a, const unsigned char *wlasne, int n)
     return memcmp(a, wlasne, n) == 0 || memcmp(a, wszyscy, n) == 0;
 }
 
+/* Komenda specjalna odbiornika (Zapisz pod adresem 0xFFFF), p[9] to jej numer. Odpowiedź: 14 bajtów nagłówka
+ * ([klasa][ID][4][FF FF][komenda][sektor LSB, MSB][pozycja][0]) i dane; zwraca długość albo -1 (brak odpowiedzi). */
+static int specjalna(struct urzadzenie *u, const unsigned char *p, int n, unsigned char *odp)
+{
+    static const unsigned char pusta[STRONA] = { 0xFF, 0xFF, 0xFF, 0xFF };
+    unsigned char *s = NULL;
+    int i;
+    memset(odp + 6, 0, 8);
+    memcpy(odp + 6, p + 6, n < 14 ? n - 6 : 8);
+    if (p[9] == 0x00 || p[9] == 0x01) { /* kolejna strona pilota: 0x00 pierwsze 35 bajtów, 0x01 pozostałe 25 */
+        if (p[9] == 0x00) u->kursor = u->kursor >= u->liczba_pilotow ? 0 : u->kursor + 1;
+        s = u->kursor >= 0 && u->kursor < u->liczba_pilotow ? u->piloty[u->kursor] : (unsigned char *)pusta;
+        memcpy(odp + 10, s + S_SEKTOR, 3);
+        memcpy(odp + 14, p[9] == 0x00 ? s : s + 35, p[9] == 0x00 ? 35 : 25);
+        printf("odbiornik: strona pilota %d czesc %d\n", u->kursor, p[9]);
+        return p[9] == 0x00 ? 14 + 35 : 14 + 25;
+    }
+    if (p[9] == 0x80) { /* usunięcie wszystkich pilotów */
+        u->liczba_pilotow = 0;
+        policz_piloty(u);
+        printf("odbiornik: usuniete wszystkie piloty\n");
+        return 14;
+    }
+    for (i = 0; i < u->liczba_pilotow; i++) /* 0x20 wskazuje pilota numerem seryjnym, pozostałe sektorem i pozycją */
+        if (p[9] == 0x20 ? n >= 14 && memcmp(u->piloty[i] + S_SERIAL, p + 10, 4) == 0
+                         : n >= 14 && memcmp(u->piloty[i] + S_SEKTOR, p + 10, 3) == 0) {
+            s = u->piloty[i];
+            break;
+        }
+    if (!s) { printf("odbiornik: komenda specjalna %02X: brak pilota\n", p[9]); return -1; }
+    switch (p[9]) {
+    case 0x12: /* opis: 32 bajty */
+        if (n < 14 + 32) return -1;
+        memcpy(s + S_OPIS, p + 14, 32);
+        break;
+    case 0x13: /* grupa */
+    case 0x14: /* blokada: 00 zablokowany, FF wolny */
+        if (n < 15) return -1;
+        s[p[9] == 0x13 ? S_GRUPA : S_BLOKADA] = p[14];
+        break;
+    case 0x20: /* usunięcie */
+        memmove(s, s + STRONA, (size_t)(u->liczba_pilotow - 1 - i) * STRONA);
+        u->liczba_pilotow--;
+        policz_piloty(u);
+        break;
+    default:
+        printf("odbiornik: nieznana komenda specjalna %02X\n", p[9]);
+        return -1;
+    }
+    printf("odbiornik: komenda specjalna %02X pilot %d: grupa %d blokada %02X\n", p[9], i, s[S_GRUPA], s[S_BLOKADA]);
+    return 14;
+}
+
+/* Pakiet na 27 MHz: paczka budząca (30 x 0x55) wprowadza pilota z programatora w bootloader, który odpowiada
+ * na komendy [komenda][adres][0][dane]; zwraca długość odpowiedzi albo -1. */
+static int bootloader(const unsigned char *p, int n, unsigned char *odp)
+{
+    static const unsigned char budzaca[30] = { [0 ... 29] = 0x55 };
+    if (n == 30 && memcmp(p, budzaca, 30) == 0) {
+        pilot_w_bootloaderze = pilot_na_programatorze();
+        printf("radio: paczka budzaca, %s\n", pilot_w_bootloaderze < 0 ? "brak pilota na programatorze" : "pilot w bootloaderze");
+        return -1;
+    }
+    if (pilot_w_bootloaderze < 0 || n < 3) return -1;
+    struct pilot27 *pl = &piloty27[pilot_w_bootloaderze];
+    int adres = p[1];
+    memcpy(odp, p, 3);
+    switch (p[0]) {
+    case 0x01: /* READ_ID: bajt 1 po bicie na klawisz, ID w bajtach 3-4 */
+        odp[1] = (unsigned char)((1 << pl->klawisze) - 1);
+        memcpy(odp + 3, pl->id, 2);
+        return 5;
+    case 0x04: /* WRITE_CONFIG */
+        return 3;
+    case 0x05: /* WRITE_EEPROM */
+        if (adres + n - 3 > PAMIEC) return -1;
+        memcpy(pl->eeprom + adres, p + 3, n - 3);
+        return 3;
+    case 0x07: /* Read_EEPROM: 32 bajty od adresu */
+        if (adres + 32 > PAMIEC) return -1;
+        memcpy(odp + 3, pl->eeprom + adres, 32);
+        return 35;
+    default: /* wypełnienie 0xFF i nieznane komendy: bez odpowiedzi */
+        return -1;
+    }
+}
+
 /* Pakiet radiowy do urządzeń; zwraca długość odpowiedzi albo -1, gdy nikt nie odpowiada. */
 static int nadaj(const unsigned char *p, int n, unsigned char *odp)
 {
     wypisz("radio: pakiet", p, n);
-    if (radio == 2) { printf("radio: brak pilotow na 27 MHz\n"); return -1; }
+    if (radio == 2) return bootloader(p, n, odp);
     if (rejestry[REG_PAYLOADLENGTH] == 36) { /* ramka HCS: budzenie */
         if (n != 11 || p[0] != 0x01 || crc8(p, 10) != p[10]) { printf("radio: ramka HCS odrzucona\n"); return -1; }
         for (int i = 0; i < liczba_urzadzen; i++) {
@@ -181,6 +354,7 @@ static int nadaj(const unsigned char *p, int n, unsigned char *odp)
             odp[6] = 3;
             return 7;
         case 4: /* Zapisz: [adres LSB, MSB][dane] */
+            if (adres == 0xFFFF && n > 9) return specjalna(u, p, n, odp);
             if (n < 9 || adres + n - 9 > PAMIEC) return -1;
             if (adres == 21 && n == 11) /* CheckPIN: rejestr 0 różny od zera, gdy PIN się zgadza */
                 u->pamiec[0] = memcmp(p + 9, u->pamiec + 29, 2) == 0;
