@@ -1,4 +1,5 @@
 using VallaDor.Models;
+using VallaDor.ViewModels;
 using System;
 using System.Linq;
 using System.Windows;
@@ -12,9 +13,10 @@ namespace VallaDor.Views
     /// </summary>
     public partial class MainView : Window
     {
-        public MainView()
+        public MainView(string NIP, byte[] manufacturerKey)
         {
             InitializeComponent();
+            DataContext = new MainViewModel(Dispatcher, NIP, manufacturerKey);
         }
 
         private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -50,6 +52,7 @@ namespace VallaDor.Views
         protected override void OnClosed(EventArgs e)
         {
             base.OnClosed(e);
+            (DataContext as IDisposable)?.Dispose();
         }
 
         private void ExitButton_Click(object sender, RoutedEventArgs e)
