@@ -38,9 +38,9 @@ namespace VallaDor.Models
         }
 
         /// <summary>
-        /// Nowa data ważności pilota o podanym numerze seryjnym
+        /// Nowa data ważności pilota o podanym numerze seryjnym (null: bez daty ważności)
         /// </summary>
-        public void UpdateRemote(byte[] serial, DateTime dataWaznosci)
+        public void UpdateRemote(byte[] serial, DateTime? dataWaznosci)
         {
             foreach (var pilot in Piloty.Where(p => p.serial != null && p.serial.SequenceEqual(serial)))
                 pilot.dataWaznosci = dataWaznosci;

@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using Prism.Commands;
 using Prism.Mvvm;
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
@@ -487,6 +488,244 @@ namespace VallaDor.ViewModels
         }
         #endregion
 
+        #region Pilot
+        private TypPilotaEnum _TypPilota = TypPilotaEnum.ID;
+        public TypPilotaEnum TypPilota { get { return _TypPilota; } set { SetProperty(ref _TypPilota, value); } }
+
+        private PilotKlawiszeEnum _PilotKlawisze = PilotKlawiszeEnum._4g;
+        public PilotKlawiszeEnum PilotKlawisze { get { return _PilotKlawisze; } set { SetProperty(ref _PilotKlawisze, value); } }
+
+        private bool _DataWaznosciWlaczona;
+        public bool DataWaznosciWlaczona { get { return _DataWaznosciWlaczona; } set { SetProperty(ref _DataWaznosciWlaczona, value); } }
+
+        private DateTime _DataWaznosci = DateTime.Today.AddYears(1);
+        public DateTime DataWaznosci { get { return _DataWaznosci; } set { SetProperty(ref _DataWaznosci, value); } }
+
+        private bool _NowyPodpis;
+        public bool NowyPodpis { get { return _NowyPodpis; } set { SetProperty(ref _NowyPodpis, value); } }
+
+        /// <summary>
+        /// Podpis odczytany z pilota; przy NowyPodpis przesłanie daje pilotowi nowy, losowy
+        /// </summary>
+        private Podpis _Podpis;
+        public Podpis Podpis { get { return _Podpis; } set { SetProperty(ref _Podpis, value); } }
+
+        private bool _OpisWlaczony;
+        public bool OpisWlaczony { get { return _OpisWlaczony; } set { SetProperty(ref _OpisWlaczony, value); } }
+
+        private string _OpisPilota = string.Empty;
+        public string OpisPilota { get { return _OpisPilota; } set { SetProperty(ref _OpisPilota, value); } }
+
+        private ObservableCollection<AkcjaPrzycisku> _AkcjePilota = new ObservableCollection<AkcjaPrzycisku>();
+        public ObservableCollection<AkcjaPrzycisku> AkcjePilota { get { return _AkcjePilota; } set { SetProperty(ref _AkcjePilota, value); } }
+
+        private AkcjaPrzycisku _WybranaAkcja;
+        public AkcjaPrzycisku WybranaAkcja { get { return _WybranaAkcja; } set { SetProperty(ref _WybranaAkcja, value); } }
+
+        public ICommand DodajAkcjeCommand { get; private set; }
+        public void DodajAkcje_OnSubmit()
+        {
+            if (AkcjePilota.Count >= MaksymalnaLiczbaAkcji())
+            {
+                Komunikat = "Pilot tego typu ma najwyżej " + MaksymalnaLiczbaAkcji() + " akcji";
+                return;
+            }
+            EventHandler wynik = (s, e) => { if (s != null) AkcjePilota.Add((AkcjaPrzycisku)s); };
+            switch (TypPilota)
+            {
+                case TypPilotaEnum.ID: new DodajAkcje_IDView(wynik, ListaObiektow, PilotKlawisze).ShowDialog(); break;
+                case TypPilotaEnum.Serwisowy: new DodajAkcje_SerwisowyView(wynik, PilotKlawisze).ShowDialog(); break;
+                case TypPilotaEnum.BlokujacyPilota: new DodajAkcje_BlokujacyView(wynik, ListaObiektow, PilotKlawisze).ShowDialog(); break;
+                case TypPilotaEnum.BlokujacyKalendarz: new DodajAkcje_BlokujacyKalendarzView(wynik, ListaObiektow, PilotKlawisze).ShowDialog(); break;
+            }
+        }
+
+        public ICommand EdytujAkcjeCommand { get; private set; }
+        public void EdytujAkcje_OnSubmit()
+        {
+            AkcjaPrzycisku akcja = WybranaAkcja;
+            if (akcja == null)
+                return;
+            DopasujDoListyObiektow(akcja);
+            EventHandler wynik = (s, e) => { if (s != null) AkcjePilota[AkcjePilota.IndexOf(akcja)] = (AkcjaPrzycisku)s; };
+            switch (TypPilota)
+            {
+                case TypPilotaEnum.ID: new DodajAkcje_IDView(wynik, ListaObiektow, PilotKlawisze, akcja.Obiekt, akcja.Wjazd, akcja.Klawisz).ShowDialog(); break;
+                case TypPilotaEnum.Serwisowy: new DodajAkcje_SerwisowyView(wynik, PilotKlawisze, akcja.Wjazd.Numer, akcja.Klawisz).ShowDialog(); break;
+                case TypPilotaEnum.BlokujacyPilota: new DodajAkcje_BlokujacyView(wynik, ListaObiektow, PilotKlawisze, akcja.Obiekt, akcja.Wjazd, akcja.Klawisz, akcja.Funkcja_Blokuj_nOdblokuj, akcja.Podpis ?? new Podpis()).ShowDialog(); break;
+                case TypPilotaEnum.BlokujacyKalendarz: new DodajAkcje_BlokujacyKalendarzView(wynik, ListaObiektow, PilotKlawisze, akcja.Obiekt, akcja.Wjazd, akcja.Klawisz, akcja.Funkcja_Blokuj_nOdblokuj).ShowDialog(); break;
+            }
+        }
+
+        public ICommand UsunAkcjeCommand { get; private set; }
+        public void UsunAkcje_OnSubmit()
+        {
+            AkcjePilota.Remove(WybranaAkcja);
+        }
+
+        public ICommand PrzeslijDoPilotaCommand { get; private set; }
+        public void PrzeslijDoPilota_OnSubmit()
+        {
+            if (AkcjePilota.Count > MaksymalnaLiczbaAkcji())
+            {
+                Komunikat = "Pilot tego typu ma najwyżej " + MaksymalnaLiczbaAkcji() + " akcji";
+                return;
+            }
+            if (NowyPodpis)
+            {
+                const string znaki = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
+                var losowy = new Random();
+                Podpis = new Podpis() { Bytes = Enumerable.Range(0, 16).Select(i => (byte)znaki[losowy.Next(znaki.Length)]).ToArray() };
+            }
+            DateTime dataSerii = DateTime.Now;
+            DateTime? dataWaznosci = DataWaznosciWlaczona ? DataWaznosci : (DateTime?)null;
+            byte[] podpis = Podpis != null ? Podpis.Bytes : null;
+            string opis = OpisWlaczony ? OpisPilota : null;
+            List<AkcjaPrzycisku> akcje = AkcjePilota.ToList();
+            var transmisja = new TransmissionWithRemote(TypPilota, PilotKlawisze, dataSerii, dataWaznosci, podpis, opis, akcje, ManufacturerKey, NIP, VendorID, ProductID);
+            // Numer seryjny pilota to bajty 1-4 jego obrazu EEPROM
+            int adres;
+            byte[] serial = transmisja.GenerujDanePilota(out adres, TypPilota, PilotKlawisze, dataSerii, dataWaznosci, podpis, opis, akcje, ManufacturerKey, NIP).Skip(1).Take(4).ToArray();
+            var wpis = new PilotData()
+            {
+                serial = serial,
+                serialDate = dataSerii,
+                typPilotaEnum = TypPilota,
+                podpis = Podpis,
+                opis = opis,
+                dataWaznosci = dataWaznosci,
+                obiekty_View = string.Join(", ", akcje.Select(a => a.Obiekt.Numer + "/" + a.Wjazd.Numer).Distinct()),
+            };
+            Transmisja(transmisja, true, "Programowanie pilota", () => new PilotDataFile().Piloty.Add(wpis));
+        }
+
+        public ICommand OdczytajPilotaCommand { get; private set; }
+        public void OdczytajPilota_OnSubmit()
+        {
+            var transmisja = new TransmissionWithRemote(NIP, VendorID, ProductID);
+            Transmisja(transmisja, false, "Odczyt pilota", () =>
+            {
+                TypPilotaEnum typ;
+                PilotKlawiszeEnum klawisze;
+                DateTime? dataWaznosci;
+                Podpis podpis;
+                string opis;
+                ObservableCollection<AkcjaPrzycisku> akcje;
+                transmisja.GetReceivedValues(out typ, out klawisze, out dataWaznosci, out podpis, out opis, out akcje);
+                foreach (AkcjaPrzycisku akcja in akcje)
+                    DopasujDoListyObiektow(akcja);
+                TypPilota = typ;
+                PilotKlawisze = klawisze;
+                DataWaznosciWlaczona = dataWaznosci.HasValue;
+                if (dataWaznosci.HasValue)
+                    DataWaznosci = dataWaznosci.Value;
+                Podpis = podpis;
+                NowyPodpis = false;
+                OpisWlaczony = opis != string.Empty;
+                OpisPilota = opis;
+                AkcjePilota = akcje;
+            });
+        }
+
+        public ICommand AktualizujDateWaznosciPilotaCommand { get; private set; }
+        public void AktualizujDateWaznosciPilota_OnSubmit()
+        {
+            new AktualizujDateWaznosciView((s, e) => OdswiezArchiwum(), NIP).ShowDialog();
+        }
+
+        public ICommand SkasujDateWaznosciPilotaCommand { get; private set; }
+        public void SkasujDateWaznosciPilota_OnSubmit()
+        {
+            var transmisja = new TransmissionWithRemote(null, NIP, VendorID, ProductID);
+            Transmisja(transmisja, true, "Kasowanie daty ważności pilota", () => new PilotDataFile().UpdateRemote(transmisja.OdczytanySerialPilota, null));
+        }
+
+        /// <summary>
+        /// Wysyła albo odczytuje pilota z programatora z oknem postępu; po powodzeniu wykonuje poPowodzeniu w wątku okna
+        /// i odświeża archiwum, po błędzie pokazuje jego kod
+        /// </summary>
+        private void Transmisja(TransmissionWithRemote transmisja, bool wysylanie, string nazwa, Action poPowodzeniu)
+        {
+            EventHandler postep, zamknij;
+            new ProgressBarBoxView(nazwa, 100, out postep, out zamknij).Show();
+            transmisja.UpdateProgressBarEventHandler += (s, e) => _Dispatcher.BeginInvoke(postep, s, e);
+            transmisja.CloseProgressBarEventHandler += (s, e) => _Dispatcher.BeginInvoke(zamknij, s, e);
+            transmisja.FinishedEventHandler += (s, e) => _Dispatcher.BeginInvoke((Action)(() =>
+            {
+                if (transmisja.OperacjaZakonczonaPomyslnie)
+                {
+                    poPowodzeniu();
+                    OdswiezArchiwum();
+                }
+                Komunikat = nazwa + ": " + (transmisja.OperacjaZakonczonaPomyslnie ? "pomyślnie" : TekstBledu(transmisja.ErrorCode));
+            }));
+            if (wysylanie)
+                transmisja.StartSending();
+            else
+                transmisja.StartReceiving();
+        }
+
+        private int MaksymalnaLiczbaAkcji()
+        {
+            switch (TypPilota)
+            {
+                case TypPilotaEnum.BlokujacyPilota: return AkcjaPrzycisku.MaksymalnaLiczbaAkcji_BlokujacyPiloty;
+                case TypPilotaEnum.BlokujacyKalendarz: return AkcjaPrzycisku.MaksymalnaLiczbaAkcji_BlokujacyKalendarz;
+                default: return AkcjaPrzycisku.MaksymalnaLiczbaAkcji_ID_Serwisowy;
+            }
+        }
+
+        /// <summary>
+        /// Obiekt i wjazd akcji jako pozycje listy obiektów, gdy tam są, żeby okna akcji je zaznaczały i pokazywały opisy
+        /// </summary>
+        private void DopasujDoListyObiektow(AkcjaPrzycisku akcja)
+        {
+            Obiekt obiekt = ListaObiektow.FirstOrDefault(o => o.Numer == akcja.Obiekt.Numer);
+            if (obiekt == null)
+                return;
+            akcja.Obiekt = obiekt;
+            akcja.Wjazd = obiekt.Wjazdy.FirstOrDefault(w => w.Numer == akcja.Wjazd.Numer) ?? akcja.Wjazd;
+        }
+        #endregion
+
+        #region Archiwum pilotów
+        private ObservableCollection<PilotData> _ArchiwumPilotow;
+        public ObservableCollection<PilotData> ArchiwumPilotow { get { return _ArchiwumPilotow; } set { SetProperty(ref _ArchiwumPilotow, value); } }
+
+        private ObservableCollection<LogData> _Historia;
+        public ObservableCollection<LogData> Historia { get { return _Historia; } set { SetProperty(ref _Historia, value); } }
+
+        public ICommand DrukujHistorieCommand { get; private set; }
+        public void DrukujHistorie_OnSubmit()
+        {
+            string plik = WybierzPlikDoZapisu("PDF|*.pdf");
+            if (plik != null)
+                PokazWynikPDF(new PDF_FilesGenerator().PrintToFile(plik, Historia.ToList()));
+        }
+
+        public ICommand DrukujPilotyWjazduCommand { get; private set; }
+        public void DrukujPilotyWjazdu_OnSubmit()
+        {
+            Przycisk_Wjazd wybrany = null;
+            new SelectObiektView((s, e) => wybrany = s as Przycisk_Wjazd, ListaObiektow).ShowDialog();
+            string plik;
+            if (wybrany == null || (plik = WybierzPlikDoZapisu("PDF|*.pdf")) == null)
+                return;
+            string wjazd = wybrany.Obiekt.Numer + "/" + wybrany.Wjazd.Numer;
+            var piloty = new ObservableCollection<PilotData>(ArchiwumPilotow.Where(p => p.obiekty_View != null && p.obiekty_View.Split(',').Select(o => o.Trim()).Contains(wjazd)));
+            PokazWynikPDF(new PDF_FilesGenerator().PrintToFile(plik, piloty, NIP, wybrany.Obiekt, wybrany.Wjazd));
+        }
+
+        /// <summary>
+        /// Archiwum i historię zapisują też inne okna (data ważności), więc po każdej operacji są czytane od nowa
+        /// </summary>
+        private void OdswiezArchiwum()
+        {
+            ArchiwumPilotow = new PilotDataFile().Piloty;
+            Historia = new LogDataFile().Logi;
+        }
+        #endregion
+
         #region Pliki i teksty
         private static string WybierzPlikDoZapisu(string filtr)
         {
@@ -525,6 +764,20 @@ namespace VallaDor.ViewModels
                 default: return "nieznany błąd";
             }
         }
+
+        private static string TekstBledu(TransmitionWithPilotErrorCode kod)
+        {
+            switch (kod)
+            {
+                case TransmitionWithPilotErrorCode.NoPilotDetected: return "nie wykryto pilota";
+                case TransmitionWithPilotErrorCode.DataTransmitionError: return "błąd przesyłania danych";
+                case TransmitionWithPilotErrorCode.ProgrammerError: return "problem z konfiguratorem";
+                case TransmitionWithPilotErrorCode.NotYourNIP: return "pilot zaprogramowany innym numerem NIP";
+                case TransmitionWithPilotErrorCode.DifferentRemoteModel: return "inny model pilota";
+                case TransmitionWithPilotErrorCode.PilotNieMaPodpisu: return "pilot nie ma podpisu";
+                default: return "nieznany błąd";
+            }
+        }
         #endregion
 
         public MainViewModel(Dispatcher dispatcher, string NIP, byte[] manufacturerKey)
@@ -537,6 +790,8 @@ namespace VallaDor.ViewModels
             foreach (Obiekt obiekt in ListaObiektow)
                 ObserwujObiekt(obiekt);
             ListaObiektow.CollectionChanged += (s, e) => ZapiszObiekty();
+
+            OdswiezArchiwum();
 
             _USBIsConnectedModel = new USBIsConnectedModel(VendorID, ProductID);
             _USBIsConnectedModel.UpdateEventHandler += (s, e) => UsbLabel = _USBIsConnectedModel.IsConnected ? "Konfigurator podłączony" : "Konfigurator niepodłączony";
@@ -569,6 +824,17 @@ namespace VallaDor.ViewModels
             ZmienGrupePilotaCommand = new DelegateCommand(ZmienGrupePilota_OnSubmit, () => true);
             ZmienBlokadePilotaCommand = new DelegateCommand(ZmienBlokadePilota_OnSubmit, () => true);
             DrukujPilotyOdbiornikaCommand = new DelegateCommand(DrukujPilotyOdbiornika_OnSubmit, () => true);
+
+            DodajAkcjeCommand = new DelegateCommand(DodajAkcje_OnSubmit, () => true);
+            EdytujAkcjeCommand = new DelegateCommand(EdytujAkcje_OnSubmit, () => true);
+            UsunAkcjeCommand = new DelegateCommand(UsunAkcje_OnSubmit, () => true);
+            PrzeslijDoPilotaCommand = new DelegateCommand(PrzeslijDoPilota_OnSubmit, () => true);
+            OdczytajPilotaCommand = new DelegateCommand(OdczytajPilota_OnSubmit, () => true);
+            AktualizujDateWaznosciPilotaCommand = new DelegateCommand(AktualizujDateWaznosciPilota_OnSubmit, () => true);
+            SkasujDateWaznosciPilotaCommand = new DelegateCommand(SkasujDateWaznosciPilota_OnSubmit, () => true);
+
+            DrukujHistorieCommand = new DelegateCommand(DrukujHistorie_OnSubmit, () => true);
+            DrukujPilotyWjazduCommand = new DelegateCommand(DrukujPilotyWjazdu_OnSubmit, () => true);
         }
 
         public void Dispose()
