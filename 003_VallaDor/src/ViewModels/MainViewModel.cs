@@ -237,23 +237,15 @@ namespace VallaDor.ViewModels
             string plik = WybierzPlikDoZapisu("Kopia pamięci odbiornika|*.bin");
             if (odbiornik == null || plik == null)
                 return;
-            EventHandler postep, zamknij;
-            new ProgressBarBoxView("Kopia pamięci odbiornika " + odbiornik.ID, 100, out postep, out zamknij).Show();
-            new Thread(() =>
+            PracaZOknemPostepu(odbiornik, "Kopia pamięci odbiornika", (puszka, postep, zamknij) =>
             {
-                HumanInterfaceDevice puszka = PolaczZOdbiornikiem(odbiornik);
-                if (puszka == null)
-                {
-                    _Dispatcher.BeginInvoke(zamknij, null, null);
-                    return;
-                }
                 byte[] flash, eeprom;
                 RezultatFunkcji wynik = odbiornik.WczytajKopieOdbiornika(puszka, out flash, out eeprom, postep, zamknij);
                 // Plik kopii: 256 bajtów EEPROM, po nich pamięć flash
                 if (wynik == RezultatFunkcji.Pomyslnie)
                     File.WriteAllBytes(plik, eeprom.Concat(flash).ToArray());
                 Komunikat = "Kopia pamięci odbiornika: " + TekstRezultatu(wynik);
-            }).Start();
+            });
         }
 
         public ICommand PrzywrocKopieOdbiornikaCommand { get; private set; }
@@ -264,18 +256,25 @@ namespace VallaDor.ViewModels
             if (odbiornik == null || plik == null)
                 return;
             byte[] kopia = File.ReadAllBytes(plik);
+            PracaZOknemPostepu(odbiornik, "Przywracanie pamięci odbiornika", (puszka, postep, zamknij) =>
+                odbiornik.ZapiszKopieOdbiornika(puszka, kopia.Skip(256).ToArray(), kopia.Take(256).ToArray(), postep, zamknij,
+                    (s, e) => Komunikat = "Przywracanie pamięci odbiornika: " + ((bool)s ? "pomyślnie" : "błąd")));
+        }
+
+        /// <summary>
+        /// Okno postępu i wątek pracy na obudzonym odbiorniku; okno zamyka praca, a bez połączenia z odbiornikiem ten wątek
+        /// </summary>
+        private void PracaZOknemPostepu(Odbiornik odbiornik, string tekst, Action<HumanInterfaceDevice, EventHandler, EventHandler> praca)
+        {
             EventHandler postep, zamknij;
-            new ProgressBarBoxView("Przywracanie pamięci odbiornika " + odbiornik.ID, 100, out postep, out zamknij).Show();
+            new ProgressBarBoxView(tekst + " " + odbiornik.ID, 100, out postep, out zamknij).Show();
             new Thread(() =>
             {
                 HumanInterfaceDevice puszka = PolaczZOdbiornikiem(odbiornik);
                 if (puszka == null)
-                {
                     _Dispatcher.BeginInvoke(zamknij, null, null);
-                    return;
-                }
-                odbiornik.ZapiszKopieOdbiornika(puszka, kopia.Skip(256).ToArray(), kopia.Take(256).ToArray(), postep, zamknij,
-                    (s, e) => Komunikat = "Przywracanie pamięci odbiornika: " + ((bool)s ? "pomyślnie" : "błąd"));
+                else
+                    praca(puszka, postep, zamknij);
             }).Start();
         }
 
