@@ -333,8 +333,8 @@ namespace VallaDor.ViewModels
             if (odbiornik == null)
                 return;
             Obiekt obiekt = odbiornik.Wjazd.Obiekt == null ? null : ListaObiektow.FirstOrDefault(o => o.Numer == odbiornik.Wjazd.Obiekt.Numer);
-            // Obiekt odczytany z odbiornika, którego nie ma na liście: zostaje, wpisuje się tylko numer wjazdu
-            if (odbiornik.Wjazd.Obiekt != null && obiekt == null)
+            // Pusta lista obiektów: obiekt odbiornika zostaje, wpisuje się tylko numer wjazdu
+            if (ListaObiektow.Count == 0)
                 new WpiszNrWjazduView((s, e) => { if (s != null) odbiornik.Wjazd.Wjazd = (Wjazd)s; }).ShowDialog();
             else
                 new SelectObiektView((s, e) =>
