@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -41,8 +42,22 @@ namespace Testy
         {
             var odbiornik = new Odbiornik(new byte[] { 0x0A, 0x0B, 0x0C, 0x0E }, Encoding.UTF8.GetBytes("Szlaban"));
             Assert.Equal(RezultatFunkcji.BrakOdpowiedziPuszki, FunkcjeUrzadzenia.OdezwijSie(atrapa.Puszka, Odbiornik.Klasa, odbiornik.ID_Byte));
+            int otwarte = OtwarteWezlyPuszki();
 
             Assert.True(new Odpytywacz().PobudzUrzadzenie(odbiornik));
+            Assert.Equal(otwarte, OtwarteWezlyPuszki()); // połączenie z puszką zamknięte po budzeniu
+        }
+
+        /// <summary>
+        /// Ile razy ten proces ma otwarty węzeł hidraw puszki atrapy
+        /// </summary>
+        private static int OtwarteWezlyPuszki()
+        {
+            var ls = Process.Start(new ProcessStartInfo("sh", "-c \"ls -l /proc/" + Process.GetCurrentProcess().Id + "/fd | grep -c hidraw0\"")
+            { UseShellExecute = false, RedirectStandardOutput = true });
+            string wynik = ls.StandardOutput.ReadToEnd();
+            ls.WaitForExit();
+            return int.Parse(wynik.Trim());
         }
 
         [Fact]
@@ -59,6 +74,15 @@ namespace Testy
             Assert.True(koniec.WaitOne(120000));
             Assert.Equal(PoszukiwaczUrzadzenErrorCode.None, poszukiwacz.ErrorCode);
             Assert.Equal(new[] { "0A-0B-0C-0E", "0A-0B-0C-0F", "0A-0B-0C-10" }, znalezione.OrderBy(id => id));
+
+            // odczyt nazw, gdy jeden z odbiorników już nie odpowiada, kończy się błędem
+            var nazwy = new List<string>();
+            poszukiwacz.ReadNameOfOdbiornikEventHandler += (s, e) => nazwy.Add(((Odbiornik)s).Nazwa.Trim());
+            koniec.Reset();
+            poszukiwacz.GetNames(new ObservableCollection<Odbiornik> { new Odbiornik(new byte[] { 0x0A, 0x0B, 0x0C, 0x10 }, new byte[0]), new Odbiornik(new byte[] { 9, 9, 9, 9 }, new byte[0]) });
+            Assert.True(koniec.WaitOne(60000));
+            Assert.Equal(new[] { "Furtka" }, nazwy);
+            Assert.Equal(PoszukiwaczUrzadzenErrorCode.Unknown, poszukiwacz.ErrorCode);
         }
 
         [Fact]
@@ -75,6 +99,21 @@ namespace Testy
             Assert.Equal(RezultatFunkcji.Powodzenie, odczytany.OdczytajNumerObiektuIWjazdu(atrapa.Puszka));
             Assert.Equal(RezultatFunkcji.Powodzenie, odczytany.OdczytajNazwe(atrapa.Puszka));
             Assert.Equal("300/7 Brama wschodnia     ", odczytany.Wjazd.Obiekt.Numer + "/" + odczytany.Wjazd.Wjazd.Numer + " " + odczytany.Nazwa);
+
+            // nazwa z polskimi literami (20 znaków, 23 bajty) skrócona do 20 bajtów
+            odbiornik.NazwaNew = "Żółta brama ogrodowa";
+            Assert.Equal(RezultatFunkcji.Powodzenie, odbiornik.ZapiszNazwe(atrapa.Puszka));
+            Assert.Equal(RezultatFunkcji.Powodzenie, odczytany.OdczytajNazwe(atrapa.Puszka));
+            Assert.Equal("Żółta brama ogrod", odczytany.Nazwa);
+
+            // wyczyszczone pola czasu impulsu, okresu i opóźnienia wysyłane jak wpisane 0
+            odbiornik.KonfiguracjaPrzekaznika.CzasImpulsu = "";
+            odbiornik.OkresImpulsow = "";
+            odbiornik.OpoznionaReakcjaNaPiloty_Czas = "";
+            Assert.Equal(RezultatFunkcji.Powodzenie, odbiornik.Przeslij(atrapa.Puszka));
+            byte[] rejestry;
+            Assert.Equal(RezultatFunkcji.Powodzenie, FunkcjeUrzadzenia.Odczytaj(atrapa.Puszka, Odbiornik.Klasa, id, 39, 4, out rejestry));
+            Assert.Equal(new byte[] { 3 << 2, 1, 0, 0x80 | 1 }, rejestry);
         }
 
         [Fact]
@@ -88,6 +127,24 @@ namespace Testy
             Assert.False(zeStarymPinem.SprawdzPin(atrapa.Puszka));
             Assert.Equal(RezultatFunkcji.Blad, zeStarymPinem.UstawPin(atrapa.Puszka));
             Assert.True(odbiornik.SprawdzPin(atrapa.Puszka));
+        }
+
+        [Fact]
+        public void D_WlaczSzyfrowanie_zapisuje_ziarno_od_rejestru_23()
+        {
+            byte[] id = { 0x0A, 0x0B, 0x0C, 0x0F };
+            byte[] ziarno = { 1, 2, 3, 4 };
+            try
+            {
+                Assert.Equal(RezultatFunkcji.Powodzenie, new Odbiornik(id, new byte[0]).WlaczSzyfrowanie(atrapa.Puszka, ziarno));
+            }
+            finally
+            {
+                new Odbiornik(id, new byte[0]).WylaczSzyfrowanie(atrapa.Puszka);
+            }
+            byte[] rejestry;
+            Assert.Equal(RezultatFunkcji.Powodzenie, FunkcjeUrzadzenia.Odczytaj(atrapa.Puszka, Odbiornik.Klasa, id, 23, 5, out rejestry));
+            Assert.Equal(new byte[] { 1, 2, 3, 4, 0 }, rejestry);
         }
 
         private Odbiornik ObudzonaFurtka()

@@ -94,6 +94,18 @@ namespace Testy
         }
 
         [Fact]
+        public void Pusty_pilot_z_FF_w_miejscu_NIP_daje_sie_odczytac_i_dostaje_date_waznosci()
+        {
+            atrapa.PolozNaProgramatorze("0202"); // pamięć skasowana (0xFF), także NIP
+            Assert.StartsWith("255|255||", Odczytaj());
+
+            var aktualizacja = Wykonaj(new TransmissionWithRemote(new DateTime(2028, 1, 15), NIP, 0x04D8, 0x55AB), true);
+
+            Assert.True(aktualizacja.OperacjaZakonczonaPomyslnie, aktualizacja.ErrorCode.ToString());
+            Assert.StartsWith("255|255|2028-01-15|", Odczytaj());
+        }
+
+        [Fact]
         public void Bledy_inny_model_obcy_NIP_i_brak_pilota_na_programatorze()
         {
             atrapa.PolozNaProgramatorze("0202"); // 3 klawisze

@@ -87,7 +87,7 @@ namespace VallaDor.Models
             {
                 foreach (var obj in list)
                 {
-                    obj.IsMachingTheSearchCriteria = obj.Opis.ToLower().Contains(pattern.ToLower()) || obj.Numer.ToString().ToLower().Contains(pattern.ToLower());
+                    obj.IsMachingTheSearchCriteria = (obj.Opis != null && obj.Opis.ToLower().Contains(pattern.ToLower())) || obj.Numer.ToString().ToLower().Contains(pattern.ToLower());
                 }
             }
         }
@@ -159,7 +159,7 @@ namespace VallaDor.Models
             {
                 foreach (var obj in list)
                 {
-                    obj.IsMachingTheSearchCriteria = obj.Opis.ToLower().Contains(pattern.ToLower()) || obj.Numer.ToString().ToLower().Contains(pattern.ToLower());
+                    obj.IsMachingTheSearchCriteria = (obj.Opis != null && obj.Opis.ToLower().Contains(pattern.ToLower())) || obj.Numer.ToString().ToLower().Contains(pattern.ToLower());
                 }
             }
         }
@@ -237,7 +237,7 @@ namespace VallaDor.Models
             {
                 foreach (var obj in list)
                 {
-                    obj.IsMachingTheSearchCriteria = obj.Opis.ToLower().Contains(pattern.ToLower()) || obj.Numer.ToString().ToLower().Contains(pattern.ToLower()); ;
+                    obj.IsMachingTheSearchCriteria = (obj.Opis != null && obj.Opis.ToLower().Contains(pattern.ToLower())) || obj.Numer.ToString().ToLower().Contains(pattern.ToLower()); ;
                 }
             }
         }

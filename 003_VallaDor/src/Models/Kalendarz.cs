@@ -333,18 +333,20 @@ namespace VallaDor.Models
 
         /// <summary>
         /// Reverse of GetFromBytes; an unchecked window becomes three 0xff bytes, which
-        /// GetFromBytes reads back as an unchecked default.
+        /// GetFromBytes reads back as an unchecked default. A field the user cleared counts as 0,
+        /// as an empty minute does in its setter.
         /// </summary>
         public byte[] ToBytes()
         {
             if (!IsChecked)
                 return new byte[] { 0xff, 0xff, 0xff };
 
+            Func<string, int> liczba = pole => pole == string.Empty ? 0 : int.Parse(pole);
             return new byte[]
             {
-                (byte)((int.Parse(MinutaAktywacji) << 5) | int.Parse(GodzinaAktywacji)),
-                (byte)((int.Parse(GodzinaDeaktywacji) << 3) | (int.Parse(MinutaAktywacji) >> 3)),
-                (byte)int.Parse(MinutaDeaktywacji)
+                (byte)((liczba(MinutaAktywacji) << 5) | liczba(GodzinaAktywacji)),
+                (byte)((liczba(GodzinaDeaktywacji) << 3) | (liczba(MinutaAktywacji) >> 3)),
+                (byte)liczba(MinutaDeaktywacji)
             };
         }
     }
@@ -606,6 +608,8 @@ namespace VallaDor.Models
                     ZdarzeniaDniPracujace[i] = new Kalendarz_Zdarzenie();
                     ZdarzeniaDniWolne[i] = new Kalendarz_Zdarzenie();
                 }
+                RaisePropertyChanged(nameof(ZdarzeniaDniPracujace));
+                RaisePropertyChanged(nameof(ZdarzeniaDniWolne));
             }
         }
         /// <summary>

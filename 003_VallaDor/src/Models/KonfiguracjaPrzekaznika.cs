@@ -18,8 +18,7 @@ namespace VallaDor.Models
         }
 
         /// <summary>
-        /// Kept as text for binding; Export parses it, so an empty value left here makes Export
-        /// throw.
+        /// Kept as text for binding; Export parses it and sends an empty value as the 1 s minimum.
         /// </summary>
         string _CzasImpulsu = "2";
         public string CzasImpulsu
@@ -122,8 +121,9 @@ namespace VallaDor.Models
 
             if (TrybPracy == KonfiguracjaPrzekaznika_TrybPracy.Bistabilny)
                 toret[1] |= 1 << 1;
-            // A pulse time up to 30 always fits in one byte.
-            toret[0] = (byte)int.Parse(CzasImpulsu);
+            // A pulse time up to 30 always fits in one byte; a cleared field goes as 0 does in the
+            // setter, that is 1 s.
+            toret[0] = (byte)(CzasImpulsu == string.Empty ? 1 : int.Parse(CzasImpulsu));
 
             return toret;
         }

@@ -125,10 +125,11 @@ namespace VallaDor.Models
             get { return Encoding.UTF8.GetString(NazwaNew_Byte); }
             set
             {
-                // This cuts by characters, not bytes. ZapiszNazwe later pads the encoded bytes
-                // with spaces to NazwaMaxLength.
-                if(value.Length > NazwaMaxLength)
-                    value = value.Substring(0, NazwaMaxLength);
+                // This cuts whole characters until the encoded name fits NazwaMaxLength bytes, so
+                // "ł" counts as two. ZapiszNazwe later pads the encoded bytes with spaces to
+                // NazwaMaxLength.
+                while (Encoding.UTF8.GetByteCount(value) > NazwaMaxLength)
+                    value = value.Substring(0, value.Length - 1);
                 NazwaNew_Byte = Encoding.UTF8.GetBytes(value);
             }
         }
@@ -155,7 +156,7 @@ namespace VallaDor.Models
             set
             {
                 // Only digits are kept, so "1a5" becomes "15". An empty result stores an empty
-                // string, and Export cannot parse that.
+                // string, which Export sends as a stored "0" would be, that is 3.
                 value = new string(value.ToArray().Where(c => char.IsDigit(c)).ToArray());
                 if (value == null || value == string.Empty)
                 {
@@ -189,7 +190,7 @@ namespace VallaDor.Models
             set
             {
                 // Same digit filter as OpoznionaReakcjaNaPiloty_Czas. The range here is 1..60, so
-                // "0" becomes "1" and "99" becomes "60".
+                // "0" becomes "1" and "99" becomes "60"; Export sends an empty value as 1.
                 value = new string(value.ToArray().Where(c => char.IsDigit(c)).ToArray());
                 if (value == null || value == string.Empty)
                 {
@@ -578,7 +579,7 @@ namespace VallaDor.Models
                 {
                     okOdczyt = false;
                     // The result is not checked, so temp must hold at least two bytes here.
-                    // Otherwise the catch returns the current result.
+                    // Otherwise the catch returns Blad.
                     SprawdzWersjeOdbiornika(myDevice, out temp);
 
                     if (temp[1] >= 3)
@@ -653,7 +654,7 @@ namespace VallaDor.Models
             }
             catch
             {
-                return result;
+                return RezultatFunkcji.Blad;
             }
             finally
             {
@@ -949,7 +950,7 @@ namespace VallaDor.Models
 
             // The seed goes to the receiver before the dongle switches to encryption, so both
             // sides use the same seed. If the receiver write fails, the dongle stays unencrypted.
-            if ((result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, (ushort)RejestryOdbiornika.SzyfrowanieSeed_1, seed)) != RezultatFunkcji.Pomyslnie)
+            if ((result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, (ushort)RejestryOdbiornika.SzyfrowanieSeed_0, seed)) != RezultatFunkcji.Pomyslnie)
                 return result;
             else
                 return ObslugaPuszki.UstawieniaPuszki.WlaczSzyfrowanieTransmisji(myDevice, seed);
@@ -1078,8 +1079,8 @@ namespace VallaDor.Models
 
         /// <summary>
         /// Builds an 81-byte image indexed by register number, then returns it from register 31
-        /// onward. Any exception, such as a null Obiekt or Wjazd or an empty time field, returns
-        /// null, and Przeslij then reports Blad.
+        /// onward. Any exception, such as a null Obiekt or Wjazd, returns null, and Przeslij then
+        /// reports Blad.
         /// </summary>
         private byte[] Export()
         {
@@ -1091,16 +1092,18 @@ namespace VallaDor.Models
                 byte[] outputPackage = new byte[81];
                 {
                     //zapiszmy czas komputera na urządzeniu
-                    outputPackage[(int)RejestryOdbiornika.AktualnaGodzina] = (byte)DateTime.Now.Hour;
-                    outputPackage[(int)RejestryOdbiornika.AktualnaMinuta] = (byte)DateTime.Now.Minute;
-                    // Rounds the PC time to the nearest minute, so 12:40:45 is stored as 12:41.
-                    if (DateTime.Now.Second >= 30)
-                        outputPackage[(int)RejestryOdbiornika.AktualnaMinuta]++;
+                    DateTime teraz = DateTime.Now;
+                    // Rounds the PC time to the nearest minute, so 12:40:45 is stored as 12:41 and
+                    // 12:59:45 as 13:00.
+                    if (teraz.Second >= 30)
+                        teraz = teraz.AddMinutes(1);
+                    outputPackage[(int)RejestryOdbiornika.AktualnaGodzina] = (byte)teraz.Hour;
+                    outputPackage[(int)RejestryOdbiornika.AktualnaMinuta] = (byte)teraz.Minute;
 
-                    outputPackage[(int)RejestryOdbiornika.AktualnyDzien] = (byte)DateTime.Now.Day;
-                    outputPackage[(int)RejestryOdbiornika.AktualnyMiesiac] = (byte)DateTime.Now.Month;
+                    outputPackage[(int)RejestryOdbiornika.AktualnyDzien] = (byte)teraz.Day;
+                    outputPackage[(int)RejestryOdbiornika.AktualnyMiesiac] = (byte)teraz.Month;
                     // The year is stored as an offset from 2000, so 2025 becomes 25.
-                    outputPackage[(int)RejestryOdbiornika.AktualnyRok] = (byte)(DateTime.Now.Year - 2000);
+                    outputPackage[(int)RejestryOdbiornika.AktualnyRok] = (byte)(teraz.Year - 2000);
 
                     outputPackage[(int)RejestryOdbiornika.NumerObiektu_LSB] = (byte)Wjazd.Obiekt.Numer;
                     outputPackage[(int)RejestryOdbiornika.NumerObiektu_MSB] = (byte)(Wjazd.Obiekt.Numer >> 8);
@@ -1112,12 +1115,12 @@ namespace VallaDor.Models
                         outputPackage[(int)RejestryOdbiornika.ReakcjaNaSlabaBaterie] |= 0b10000000;
                     // Adds the delay time into bits 2..6 next to the battery bits already written
                     // above.
-                    outputPackage[(int)RejestryOdbiornika.ReakcjaNaSlabaBaterie] |= (byte)(int.Parse(OpoznionaReakcjaNaPiloty_Czas) << 2);
+                    outputPackage[(int)RejestryOdbiornika.ReakcjaNaSlabaBaterie] |= (byte)((OpoznionaReakcjaNaPiloty_Czas == string.Empty ? 3 : int.Parse(OpoznionaReakcjaNaPiloty_Czas)) << 2);
 
                     if (RodzajPrzytrzymywaniaSygnalu == Kalendarz_RodzajPrzytrzymywaniaSygnalu.StalyStan)
                         outputPackage[(int)RejestryOdbiornika.SposobPodtrzymaniaOtwarcia] |= 0b10000000;
                     // The period is masked to six bits. The setter already keeps it within 1..60.
-                    outputPackage[(int)RejestryOdbiornika.SposobPodtrzymaniaOtwarcia] |= (byte)(int.Parse(OkresImpulsow) & 0b00111111);
+                    outputPackage[(int)RejestryOdbiornika.SposobPodtrzymaniaOtwarcia] |= (byte)((OkresImpulsow == string.Empty ? 1 : int.Parse(OkresImpulsow)) & 0b00111111);
                 }
 
                 blokZeKonfiguracjamiPrzekaznikow = KonfiguracjaPrzekaznika.Export();

@@ -28,7 +28,7 @@ namespace VallaDor.Models
         /// Each assignment also recomputes the creation date, so the array needs at least four
         /// bytes.
         /// </summary>
-        public byte[] SerialByte { get { return _SerialByte; } set { SetProperty(ref _SerialByte, value); SetProperty(ref _DataStworzenia, OdczytajDateStworzenia()); } }
+        public byte[] SerialByte { get { return _SerialByte; } set { SetProperty(ref _SerialByte, value); SetProperty(ref _DataStworzenia, OdczytajDateStworzenia(), nameof(DataStworzenia)); } }
 
         public string Serial { get { return BitConverter.ToString(SerialByte); } }
 

@@ -61,77 +61,79 @@ namespace VallaDor.Models
 
         /// <summary>
         /// Returns false at the first step that does not succeed; a new dongle connection is opened
-        /// for every receiver.
+        /// for every receiver and closed when it is done.
         /// </summary>
         public bool PobudzUrzadzenie(Odbiornik urzadzenie)
         {
-            HumanInterfaceDevice dev = new HumanInterfaceDevice(vendorID, productID);
-            if (dev.Connect() == true)
+            using (HumanInterfaceDevice dev = new HumanInterfaceDevice(vendorID, productID))
             {
-                if (UstawieniaPuszki.ZmienRadio(dev, RejestryPuszki.Radio.HCS_TRYB_NASLUCH) != WspolneKlasy.RezultatFunkcji.Sukces)
+                if (dev.Connect() == true)
                 {
-                    return false;
-                }
-
-                if (FunkcjePuszki.ResetujRadio(dev) != WspolneKlasy.RezultatFunkcji.Sukces)
-                {
-                    return false;
-                }
-
-                if (UstawieniaPuszki.WylaczSzyfrowanieTransmisji(dev) != WspolneKlasy.RezultatFunkcji.Sukces)
-                {
-                    return false;
-                }
-
-                // The radio is put into packet mode before the payload length is set, so that
-                // later write is not overwritten by this register set.
-                if (FunkcjePuszki.UstawRejestryRadia(dev, UstawieniaHCS.RejestryRadiaWysylanieJakoPakiet) != WspolneKlasy.RezultatFunkcji.Sukces)
-                {
-                    return false;
-                }
-
-                WspolneKlasy.UstawienieRejestru[] ustawienia_rejestrRadia = new WspolneKlasy.UstawienieRejestru[]
-                {
-                    new WspolneKlasy.UstawienieRejestru
+                    if (UstawieniaPuszki.ZmienRadio(dev, RejestryPuszki.Radio.HCS_TRYB_NASLUCH) != WspolneKlasy.RezultatFunkcji.Sukces)
                     {
-                        Adres = RejestryRadia_FSK_OOK.REG_PAYLOADLENGTH,
-                        Wartosc = 36
+                        return false;
                     }
-                };
 
-                if (FunkcjePuszki.UstawRejestryRadia(dev, ustawienia_rejestrRadia) != WspolneKlasy.RezultatFunkcji.Sukces)
-                {
-                    return false;
-                }
+                    if (FunkcjePuszki.ResetujRadio(dev) != WspolneKlasy.RezultatFunkcji.Sukces)
+                    {
+                        return false;
+                    }
 
-                // Timeout is set before Wybudz, so the wake-up waits
-                // SearchingTimeOutWybudzanie_ms.
-                if (UstawieniaPuszki.ZmienTimeOut(dev, Odbiornik.SearchingTimeOutWybudzanie_ms) != WspolneKlasy.RezultatFunkcji.Sukces)
-                {
-                    return false;
-                }
+                    if (UstawieniaPuszki.WylaczSzyfrowanieTransmisji(dev) != WspolneKlasy.RezultatFunkcji.Sukces)
+                    {
+                        return false;
+                    }
 
-                if (urzadzenie.Wybudz(dev) != WspolneKlasy.RezultatFunkcji.Sukces)
-                {
-                    return false;
-                }
+                    // The radio is put into packet mode before the payload length is set, so that
+                    // later write is not overwritten by this register set.
+                    if (FunkcjePuszki.UstawRejestryRadia(dev, UstawieniaHCS.RejestryRadiaWysylanieJakoPakiet) != WspolneKlasy.RezultatFunkcji.Sukces)
+                    {
+                        return false;
+                    }
 
-                // After wake-up the radio is switched to the service configuration that OdezwijSie
-                // uses.
-                if (FunkcjePuszki.UstawRejestryRadia(dev, Odbiornik.konfiguracjaRadiaSerwisowa) != WspolneKlasy.RezultatFunkcji.Sukces)
-                {
-                    return false;
-                }
+                    WspolneKlasy.UstawienieRejestru[] ustawienia_rejestrRadia = new WspolneKlasy.UstawienieRejestru[]
+                    {
+                        new WspolneKlasy.UstawienieRejestru
+                        {
+                            Adres = RejestryRadia_FSK_OOK.REG_PAYLOADLENGTH,
+                            Wartosc = 36
+                        }
+                    };
+
+                    if (FunkcjePuszki.UstawRejestryRadia(dev, ustawienia_rejestrRadia) != WspolneKlasy.RezultatFunkcji.Sukces)
+                    {
+                        return false;
+                    }
+
+                    // Timeout is set before Wybudz, so the wake-up waits
+                    // SearchingTimeOutWybudzanie_ms.
+                    if (UstawieniaPuszki.ZmienTimeOut(dev, Odbiornik.SearchingTimeOutWybudzanie_ms) != WspolneKlasy.RezultatFunkcji.Sukces)
+                    {
+                        return false;
+                    }
+
+                    if (urzadzenie.Wybudz(dev) != WspolneKlasy.RezultatFunkcji.Sukces)
+                    {
+                        return false;
+                    }
+
+                    // After wake-up the radio is switched to the service configuration that OdezwijSie
+                    // uses.
+                    if (FunkcjePuszki.UstawRejestryRadia(dev, Odbiornik.konfiguracjaRadiaSerwisowa) != WspolneKlasy.RezultatFunkcji.Sukces)
+                    {
+                        return false;
+                    }
                 
-                if (urzadzenie.OdezwijSie(dev) != WspolneKlasy.RezultatFunkcji.Sukces)
+                    if (urzadzenie.OdezwijSie(dev) != WspolneKlasy.RezultatFunkcji.Sukces)
+                    {
+                        return false;
+                    }
+
+                }
+                else
                 {
                     return false;
                 }
-
-            }
-            else
-            {
-                return false;
             }
 
             return true;

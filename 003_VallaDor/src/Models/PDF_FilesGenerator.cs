@@ -25,6 +25,7 @@ namespace VallaDor.Models
         }
         public bool PrintToFile(string file, List<Obiekt> listaObiektow, string NIP)
         {
+            FileStream fs = null;
             try
             {
                 string heading = "Baza obiektów i wjazdów. NIP: " + NIP;
@@ -34,7 +35,7 @@ namespace VallaDor.Models
                 // FileMode.Create overwrites an existing file, and FileShare.None fails if another
                 // program holds it open. That exception is caught below, so the caller only sees
                 // false.
-                FileStream fs = new FileStream(file, FileMode.Create, FileAccess.Write, FileShare.None);
+                fs = new FileStream(file, FileMode.Create, FileAccess.Write, FileShare.None);
                 Document document;
                 PdfWriter writer;
                 InitilizeDocument(out document, out writer, fs, heading);
@@ -73,6 +74,7 @@ namespace VallaDor.Models
             }
             catch
             {
+                fs?.Close();
                 return false;
             }
         }
@@ -85,6 +87,7 @@ namespace VallaDor.Models
         /// </summary>
         public bool PrintToFile(string file, List<OdczytanyPilotOdbiornika> listaPilotow, Odbiornik o)
         {
+            FileStream fs = null;
             try
             {
                 // The heading spans two lines. The second line carries its own leading spaces
@@ -93,7 +96,7 @@ namespace VallaDor.Models
                 string heading = "Zarejestrowane piloty odbiornika " + o.Nazwa + "\n" +
                     "                Obiekt nr " + o.Wjazd.Obiekt.Numer.ToString() + ", Wjazd nr " + o.Wjazd.Wjazd.Numer.ToString();
                 heading = "                " + heading;
-                FileStream fs = new FileStream(file, FileMode.Create, FileAccess.Write, FileShare.None);
+                fs = new FileStream(file, FileMode.Create, FileAccess.Write, FileShare.None);
                 Document document;
                 PdfWriter writer;
                 InitilizeDocument(out document, out writer, fs, heading);
@@ -107,6 +110,7 @@ namespace VallaDor.Models
             }
             catch
             {
+                fs?.Close();
                 return false;
             }
         }
@@ -209,10 +213,11 @@ namespace VallaDor.Models
         /// </summary>
         public bool PrintToFile(string file, List<LogData> logs)
         {
+            FileStream fs = null;
             try
             {
                 string heading = "Historia";
-                FileStream fs = new FileStream(file, FileMode.Create, FileAccess.Write, FileShare.None);
+                fs = new FileStream(file, FileMode.Create, FileAccess.Write, FileShare.None);
                 Document document;
                 PdfWriter writer;
                 InitilizeDocument(out document, out writer, fs, heading);
@@ -226,6 +231,7 @@ namespace VallaDor.Models
             }
             catch
             {
+                fs?.Close();
                 return false;
             }
 
@@ -482,11 +488,12 @@ namespace VallaDor.Models
                         Obiekt o,
                         Wjazd w)
         {
+            FileStream fs = null;
             try
             {
                 string heading = "Piloty Obiektu nr " + o.Numer.ToString() + ", Wjazd nr " + w.Numer.ToString();
                 heading = "                " + heading;
-                FileStream fs = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None);
+                fs = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None);
                 Document document;
                 PdfWriter writer;
 
@@ -505,6 +512,7 @@ namespace VallaDor.Models
             }
             catch
             {
+                fs?.Close();
                 return false;
             }
         }

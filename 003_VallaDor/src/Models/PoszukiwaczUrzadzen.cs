@@ -61,9 +61,12 @@ namespace VallaDor.Models
             }
         }
 
+        /// <summary>
+        /// Kończy wątek, w którym wystąpił błąd (szukanie albo odczyt nazw); jego catch ustawia ErrorCode
+        /// </summary>
         private void ErrorHandler()
         {
-            Stop();
+            Thread.CurrentThread.Abort();
         }
 
         private void Szukaj()
@@ -317,6 +320,7 @@ namespace VallaDor.Models
             }
             catch
             {
+                ErrorCode = PoszukiwaczUrzadzenErrorCode.Unknown;
             }
 
             finally

@@ -382,7 +382,8 @@ namespace VallaDor.Models
             #endregion
 
             #region 3. WAZNOSC
-            if (EEPROM[EEPROM_indeks] == 0 && EEPROM[EEPROM_indeks + 1] == 0)
+            // 0x00 0x00 and the erased 0xFF 0xFF of a blank remote both mean no expiry.
+            if ((EEPROM[EEPROM_indeks] == 0 && EEPROM[EEPROM_indeks + 1] == 0) || (EEPROM[EEPROM_indeks] == 0xFF && EEPROM[EEPROM_indeks + 1] == 0xFF))
             {
                 dataWaznosci = null;
             }
@@ -724,7 +725,7 @@ namespace VallaDor.Models
                     }
 
                     // Accepted when these five bytes are all 0xFF.
-                    if (dane.Take(5).SequenceEqual(new byte[] { 0xff, 0xff, 0xff, 0xff, 0xff }))
+                    if (dane.Skip(index).Take(5).SequenceEqual(new byte[] { 0xff, 0xff, 0xff, 0xff, 0xff }))
                     {
                         return true;
                     }
@@ -882,7 +883,7 @@ namespace VallaDor.Models
 
                 // Progress is the share of commands already sent, passed as the sender object.
                 // With 9 commands, the first send reports 1/9 and the last reports 9/9.
-                UpdateProgressBarEventHandler?.Invoke(((double)(logSteps - BOOTLOADER_Command_WriteEEPROM.Count() - 1) / (logSteps)), null);
+                UpdateProgressBarEventHandler?.Invoke(((double)(logSteps - BOOTLOADER_Command_WriteEEPROM.Count()) / (logSteps)), null);
             }
             #endregion
 

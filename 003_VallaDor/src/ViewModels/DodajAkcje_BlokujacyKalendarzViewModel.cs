@@ -22,7 +22,7 @@ namespace VallaDor.ViewModels
         public ObservableCollection<Obiekt> ListaObiektow        {            get { return _ListaObiektow; }            set { SetProperty(ref _ListaObiektow, value); }        }
 
         private Obiekt _ListaObiektowSelectedItem;
-        public Obiekt ListaObiektowSelectedItem        {            get { return _ListaObiektowSelectedItem; }            set { SetProperty(ref _ListaObiektowSelectedItem, value); }        }
+        public Obiekt ListaObiektowSelectedItem        {            get { return _ListaObiektowSelectedItem; }            set { SetProperty(ref _ListaObiektowSelectedItem, value); Selected_CanSubmitValue_Update(); }        }
 
         private Wjazd _ListaObiektowWjazdySelectedItem;
         public Wjazd ListaObiektowWjazdySelectedItem        {            get { return _ListaObiektowWjazdySelectedItem; }            set { SetProperty(ref _ListaObiektowWjazdySelectedItem, value); Selected_CanSubmitValue_Update(); }        }
@@ -175,9 +175,8 @@ namespace VallaDor.ViewModels
         /// </summary>
         public DodajAkcje_BlokujacyKalendarzViewModel(EventHandler eventHandler, ObservableCollection<Obiekt> lista, PilotKlawiszeEnum wybranyPilotKlawisze, Obiekt obiekt, Wjazd wjazd, WybranyKlawiszEnum klawisz, bool blokuj) : this(eventHandler, lista, wybranyPilotKlawisze)
         {
-            // The gate is assigned before the site, and the submit flag is recomputed only by the
-            // gate and BlokujWszystkie setters. Assigning the site afterwards does not refresh
-            // Selected_CanSubmitValue.
+            // The gate is assigned before the site; the site, gate and BlokujWszystkie setters all
+            // recompute Selected_CanSubmitValue.
             ListaObiektowWjazdySelectedItem = wjazd;
             ListaObiektowSelectedItem = obiekt;
             WybranyKlawisz = klawisz;

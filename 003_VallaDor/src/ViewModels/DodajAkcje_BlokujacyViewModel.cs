@@ -30,7 +30,7 @@ namespace VallaDor.ViewModels
         public ObservableCollection<Obiekt> ListaObiektow { get { return _ListaObiektow; } set { SetProperty(ref _ListaObiektow, value); } }
 
         private Obiekt _ListaObiektowSelectedItem;
-        public Obiekt ListaObiektowSelectedItem { get { return _ListaObiektowSelectedItem; } set { SetProperty(ref _ListaObiektowSelectedItem, value); } }
+        public Obiekt ListaObiektowSelectedItem { get { return _ListaObiektowSelectedItem; } set { SetProperty(ref _ListaObiektowSelectedItem, value); Selected_CanSubmitValue_Update(); } }
 
         private Wjazd _ListaObiektowWjazdySelectedItem;
         public Wjazd ListaObiektowWjazdySelectedItem { get { return _ListaObiektowWjazdySelectedItem; } set { SetProperty(ref _ListaObiektowWjazdySelectedItem, value); Selected_CanSubmitValue_Update(); } }

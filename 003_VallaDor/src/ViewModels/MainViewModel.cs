@@ -172,6 +172,8 @@ namespace VallaDor.ViewModels
                     Szukanie = false;
                 if (!szukanieSkonczone)
                     Komunikat = "Szukanie: " + TekstBledu(poszukiwacz.ErrorCode) + ", znalezione odbiorniki: " + znalezione.Count;
+                else if (poszukiwacz.ErrorCode != PoszukiwaczUrzadzenErrorCode.None)
+                    Komunikat = "Odczyt nazw odbiorników: " + TekstBledu(poszukiwacz.ErrorCode);
                 szukanieSkonczone = true;
             }));
             _PoszukiwaczUrzadzen = poszukiwacz;

@@ -195,8 +195,11 @@ namespace VallaDor.Views
                     break;
                 case (Stan.UzytkownikTak):
                     // Here and in the final No branch the state is not changed, so the text is
-                    // rewritten every tick and only the exit buttons end the dialog.
-                    if (znalezionoJednoUrzadzenie)
+                    // rewritten every tick and only the exit buttons end the dialog. With no
+                    // receiver left nothing was sounded, so Yes ends as No does.
+                    if (znalezionoJednoUrzadzenie && wszystkie.Count == 0)
+                        ObecnyStan = Stan.UzytkownikNie;
+                    else if (znalezionoJednoUrzadzenie)
                     {
                         descriptionLabel.Text = "Zidentyfikowany odbiornik ID:" + Environment.NewLine +
                             "ID: " + wszystkie[0].ID + Environment.NewLine +
@@ -329,6 +332,7 @@ namespace VallaDor.Views
             if (znalezionoJednoUrzadzenie && wszystkie.Count > 0)
                 znalezioneUrzadzenie = wszystkie[0];
             finishEventHandler(znalezioneUrzadzenie, null);
+            Timer_100ms.Stop();
             Close();
         }
 
