@@ -20,7 +20,7 @@ namespace Testy
         public const string Katalog = "/tmp/hidstub";
         public static readonly string PlikDanych = Path.Combine(Path.GetTempPath(), "urzadzenia_testowe.txt");
         public static readonly string Repozytorium = ZnajdzRepozytorium();
-        private readonly Process demon;
+        private Process demon;
         private readonly StringBuilder wyjscie = new StringBuilder();
 
         public HumanInterfaceDevice Puszka { get; private set; }
@@ -29,14 +29,31 @@ namespace Testy
         {
             Directory.CreateDirectory(Katalog);
             File.Copy(Path.Combine(Repozytorium, "tests/urzadzenia_testowe.txt"), PlikDanych, true);
+            Uruchom();
+            Puszka = new HumanInterfaceDevice(0x04D8, 0x55AB);
+            Assert.True(Puszka.Connect(), "brak puszki atrapy");
+        }
+
+        private void Uruchom()
+        {
             demon = Process.Start(new ProcessStartInfo(Path.Combine(Repozytorium, "stubs/urzadzenie/atrapa"), Katalog + " " + PlikDanych)
             { UseShellExecute = false, RedirectStandardOutput = true });
             demon.OutputDataReceived += (s, e) => { lock (wyjscie) wyjscie.AppendLine(e.Data); };
             demon.BeginOutputReadLine();
             for (int i = 0; i < 50 && !File.Exists(Path.Combine(Katalog, "devices")); i++)
                 Thread.Sleep(100);
-            Puszka = new HumanInterfaceDevice(0x04D8, 0x55AB);
-            Assert.True(Puszka.Connect(), "brak puszki atrapy");
+        }
+
+        /// <summary>
+        /// Jak odłączenie i ponowne podłączenie urządzeń: kończy atrapę (SIGTERM, atrapa odmontowuje węzły) i uruchamia ją
+        /// znowu; otwarte węzły tracą połączenie, a puszka testów łączy się ponownie
+        /// </summary>
+        public void Restartuj()
+        {
+            Process.Start("kill", demon.Id.ToString()).WaitForExit();
+            demon.WaitForExit();
+            Uruchom();
+            Assert.True(Puszka.ReConnect(), "brak puszki atrapy po restarcie");
         }
 
         public string Wyjscie { get { lock (wyjscie) return wyjscie.ToString(); } }

@@ -23,18 +23,13 @@ namespace Testy
         public void Program_wypisuje_oba_nacisniecia_i_potwierdza_pierwsze_z_nowym_ID()
         {
             var wyjscie = new StringBuilder();
-            var program = Process.Start(new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UrzadzenieHID.exe"))
-            { UseShellExecute = false, RedirectStandardOutput = true });
-            program.OutputDataReceived += (s, e) => { lock (wyjscie) wyjscie.AppendLine(e.Data); };
-            program.BeginOutputReadLine();
+            int poczatek = atrapa.Wyjscie.Length;
+            var program = UruchomProgram(wyjscie);
             try
             {
-                for (int i = 0; i < 200 && !atrapa.Wyjscie.Contains("hidraw1: otwarty do czytania"); i++)
-                    Thread.Sleep(100);
-                // tak jak użytkownik: linie dopisane do pliku przyciski atrapy
-                Process.Start("sh", "-c \"printf '0A0B0C0D 127 1 2\\n11223344 5 0 3\\n' > " + Atrapa.Katalog + "/przyciski\"").WaitForExit();
-                for (int i = 0; i < 200 && Regex.Matches(Tekst(wyjscie), "Kanal odbiorczy").Count < 2; i++)
-                    Thread.Sleep(100);
+                CzekajNa(() => atrapa.Wyjscie.Substring(poczatek).Contains("hidraw1: otwarty do czytania"));
+                Nacisnij("0A0B0C0D 127 1 2\\n11223344 5 0 3\\n");
+                CzekajNa(() => Regex.Matches(Tekst(wyjscie), "Kanal odbiorczy").Count >= 2);
             }
             finally
             {
@@ -51,7 +46,7 @@ namespace Testy
             };
             Assert.Equal(oczekiwane, tekst.Split('\n').Select(l => l.Trim()).Where(l => oczekiwane.Contains(l)).ToArray());
 
-            var potwierdzenia = Regex.Matches(atrapa.Wyjscie, @"przywolywacz: komenda (\d+) rozmiar (\d+) licznik \d+ bajty4-5 (..) (..) ID (\w{8}) bateria \d klawisz \d+ kanal (\d+)");
+            var potwierdzenia = Regex.Matches(atrapa.Wyjscie.Substring(poczatek), @"przywolywacz: komenda (\d+) rozmiar (\d+) licznik \d+ bajty4-5 (..) (..) ID (\w{8}) bateria \d klawisz \d+ kanal (\d+)");
             var p = Assert.Single(potwierdzenia.Cast<Match>()).Groups;
             Assert.Equal("2", p[1].Value);
             Assert.Equal("1", p[2].Value);
@@ -59,6 +54,53 @@ namespace Testy
             Assert.Equal(p[5].Value.Substring(6), p[3].Value);
             Assert.Equal("FF", p[4].Value);
             Assert.Equal("1", p[6].Value);
+        }
+
+        [Fact]
+        public void Program_laczy_sie_ponownie_gdy_polaczenie_z_odbiornikiem_zostalo_zerwane()
+        {
+            var wyjscie = new StringBuilder();
+            int poczatek = atrapa.Wyjscie.Length;
+            var program = UruchomProgram(wyjscie);
+            try
+            {
+                CzekajNa(() => atrapa.Wyjscie.Substring(poczatek).Contains("hidraw1: otwarty do czytania"));
+                atrapa.Restartuj();
+                poczatek = atrapa.Wyjscie.Length;
+                CzekajNa(() => atrapa.Wyjscie.Substring(poczatek).Contains("hidraw1: otwarty do czytania"));
+                Nacisnij("0A0B0C0D 5 0 1\\n");
+                CzekajNa(() => Tekst(wyjscie).Contains("Klawisz: 5"));
+            }
+            finally
+            {
+                program.Kill();
+                program.WaitForExit();
+            }
+
+            Assert.Contains("Klawisz: 5", Tekst(wyjscie));
+        }
+
+        private static Process UruchomProgram(StringBuilder wyjscie)
+        {
+            var program = Process.Start(new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UrzadzenieHID.exe"))
+            { UseShellExecute = false, RedirectStandardOutput = true });
+            program.OutputDataReceived += (s, e) => { lock (wyjscie) wyjscie.AppendLine(e.Data); };
+            program.BeginOutputReadLine();
+            return program;
+        }
+
+        /// <summary>
+        /// Tak jak użytkownik: linie dopisane do pliku przyciski atrapy
+        /// </summary>
+        private static void Nacisnij(string linie)
+        {
+            Process.Start("sh", "-c \"printf '" + linie + "' > " + Atrapa.Katalog + "/przyciski\"").WaitForExit();
+        }
+
+        private static void CzekajNa(Func<bool> warunek)
+        {
+            for (int i = 0; i < 200 && !warunek(); i++)
+                Thread.Sleep(100);
         }
 
         private static string Tekst(StringBuilder wyjscie)

@@ -93,7 +93,8 @@ namespace UrzadzenieHID
         public bool ReConnect()
         {
             // FindDevice skips the search while myDevice is set, so clearing it forces a fresh
-            // enumeration.
+            // enumeration. The stream opened before is released first.
+            Dispose();
             myDevice = null;
             return Connect();
         }

@@ -92,6 +92,16 @@ namespace UrzadzenieHID
                     Console.WriteLine();
                     Console.WriteLine();
                 }
+                else
+                {
+                    // Odczyt nieudany (brak raportu w czasie albo odłączony odbiornik): połącz
+                    // ponownie, jak przy starcie, zamiast od razu czytać z zerwanego strumienia.
+                    while (!dziwneUrzadzenie.ReConnect())
+                    {
+                        Console.WriteLine("Błąd przy połączeniu!");
+                        Thread.Sleep(500);
+                    }
+                }
             }
         }
 
