@@ -141,8 +141,9 @@ namespace ObslugaUrzadzenia
             typUrzadzeniaOdpowiedz[0] = pakietOdebrany[0];
             typUrzadzeniaOdpowiedz[1] = pakietOdebrany[1];
             // Takes everything from byte 2 onward, so the id length follows the length of the
-            // received buffer. For a 7-byte buffer this gives 5 bytes, one more than the 4-byte id
-            // that was sent.
+            // received buffer. A reply replaces the buffer: this is then the 4-byte id followed by
+            // the 5-byte NIP, which PoszukiwaczUrzadzen reads from index 4. Without a reply it is the
+            // 5 zero bytes left in the 7-byte buffer.
             idUrzadzeniaOdpowiedz = pakietOdebrany.Skip(2).ToArray();
 
             return czyWyslano;
