@@ -94,8 +94,8 @@ namespace UrzadzenieHID
                 }
                 else
                 {
-                    // Odczyt nieudany (brak raportu w czasie albo odłączony odbiornik): połącz
-                    // ponownie, jak przy starcie, zamiast od razu czytać z zerwanego strumienia.
+                    // A failed read (no report in time, or the receiver was unplugged) reconnects as
+                    // at start, instead of reading again from a broken stream at once.
                     while (!dziwneUrzadzenie.ReConnect())
                     {
                         Console.WriteLine("Błąd przy połączeniu!");
