@@ -125,7 +125,7 @@ namespace Testy
 
             var zeStarymPinem = new Odbiornik(id, new byte[0]);
             Assert.False(zeStarymPinem.SprawdzPin(atrapa.Puszka));
-            Assert.Equal(RezultatFunkcji.Blad, zeStarymPinem.UstawPin(atrapa.Puszka));
+            Assert.Equal(RezultatFunkcji.Niepowodzenie, zeStarymPinem.UstawPin(atrapa.Puszka));
             Assert.True(odbiornik.SprawdzPin(atrapa.Puszka));
         }
 
@@ -161,7 +161,7 @@ namespace Testy
         {
             var lista = new List<OdczytanyPilotOdbiornika>();
             OdczytanyPilotOdbiornika pilot;
-            while (odbiornik.WczytajKolejnegoPilota(atrapa.Puszka, out pilot) == RezultatFunkcji.Pomyslnie)
+            while (odbiornik.WczytajKolejnegoPilota(atrapa.Puszka, out pilot) == RezultatFunkcji.Powodzenie)
                 lista.Add(pilot);
             odbiornik.ListaPilotow = new ObservableCollection<OdczytanyPilotOdbiornika>(lista);
             return lista;
@@ -186,9 +186,9 @@ namespace Testy
             var odbiornik = ObudzonaFurtka();
             var piloty = WczytajPiloty(odbiornik);
 
-            Assert.Equal(RezultatFunkcji.Pomyslnie, odbiornik.AktualizujOpisPilota(atrapa.Puszka, piloty[1], "Serwis bramy"));
-            Assert.Equal(RezultatFunkcji.Pomyslnie, odbiornik.AktualizujGrupePilota(atrapa.Puszka, piloty[1], 5));
-            Assert.Equal(RezultatFunkcji.Pomyslnie, odbiornik.AktualizujBlokadePilota(atrapa.Puszka, piloty[0], true));
+            Assert.Equal(RezultatFunkcji.Powodzenie, odbiornik.AktualizujOpisPilota(atrapa.Puszka, piloty[1], "Serwis bramy"));
+            Assert.Equal(RezultatFunkcji.Powodzenie, odbiornik.AktualizujGrupePilota(atrapa.Puszka, piloty[1], 5));
+            Assert.Equal(RezultatFunkcji.Powodzenie, odbiornik.AktualizujBlokadePilota(atrapa.Puszka, piloty[0], true));
 
             piloty = WczytajPiloty(odbiornik);
             Assert.Equal("Serwis bramy", piloty[1].Opis);
@@ -202,7 +202,7 @@ namespace Testy
             var odbiornik = ObudzonaFurtka();
             var usuwany = WczytajPiloty(odbiornik)[2];
 
-            Assert.Equal(RezultatFunkcji.Pomyslnie, odbiornik.UsunPilota(atrapa.Puszka, usuwany));
+            Assert.Equal(RezultatFunkcji.Powodzenie, odbiornik.UsunPilota(atrapa.Puszka, usuwany));
 
             Assert.DoesNotContain(usuwany, odbiornik.ListaPilotow);
             Assert.Equal(new[] { "20-1C-88-00", "21-1C-88-00" }, WczytajPiloty(odbiornik).Select(p => p.Serial));

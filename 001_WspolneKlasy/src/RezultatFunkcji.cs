@@ -8,13 +8,5 @@ namespace WspolneKlasy
         Powodzenie = 1,
         Niepowodzenie = 2,
         BrakOdpowiedziPuszki = 3,
-
-        // Inne nazwy tych samych wyników, używane w wywołaniach
-        Sukces = Powodzenie,
-        Pomyslnie = Powodzenie,
-        Ok = Powodzenie,
-        Blad = Niepowodzenie,
-        Timeout = BrakOdpowiedziPuszki,
-        BrakOdpowiedzi = BrakOdpowiedziPuszki,
     }
 }

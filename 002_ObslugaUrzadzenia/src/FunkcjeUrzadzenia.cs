@@ -110,8 +110,8 @@ namespace ObslugaUrzadzenia
 
             //Formowanie pakietu wysyłanego
             byte[] pakietWyslany = new byte[7];
-            // Only a result equal to Blad is treated as failure below; any other status, Timeout
-            // included, still reads the type and id out of this buffer.
+            // Only a result equal to Niepowodzenie is treated as failure below; any other
+            // status, BrakOdpowiedziPuszki included, still reads the type and id out of this buffer.
             byte[] pakietOdebrany = new byte[7];
 
             pakietWyslany[0] = typUrzadzenia[0];
@@ -127,7 +127,7 @@ namespace ObslugaUrzadzenia
             var czyWyslano = FunkcjePuszki.WyslijPakietACK(myDevice, pakietWyslany, ref pakietOdebrany);
 
             //Jeśli nie odebrano pakietu poprawnie, zwracam z odpowiednim ostrzeżeniem(do kompletu zwaracam puste tablice, brak będzię zapewne zwracany w miejsce wyjściowe przez referencję)
-            if (czyWyslano == RezultatFunkcji.Blad)
+            if (czyWyslano == RezultatFunkcji.Niepowodzenie)
             {
                 // On failure both outputs are zero-filled arrays of the normal lengths (2 and 4),
                 // so callers can index them without a null check.
@@ -211,9 +211,9 @@ namespace ObslugaUrzadzenia
         public static RezultatFunkcji Zapisz(HumanInterfaceDevice myDevice, byte[] typUrzadzenia, byte[] idUrzadzenia, int adresPierwszejKomorki, byte[] dane)
         {
             // If dane is empty the loop still runs; the packet is just the 9-byte header.
-            RezultatFunkcji rezultat = RezultatFunkcji.Timeout;
+            RezultatFunkcji rezultat = RezultatFunkcji.BrakOdpowiedziPuszki;
 
-            // Up to 3 attempts; the first Ok returns at once. After three failures the status of
+            // Up to 3 attempts; the first Powodzenie returns at once. After three failures the status of
             // the last attempt is returned.
             for (int i = 0; i < 3; i++)
             {
@@ -238,7 +238,7 @@ namespace ObslugaUrzadzenia
                 // The same array is sent and takes the reply, so after the call it holds the
                 // device's answer, not the request.
                 rezultat = FunkcjePuszki.WyslijPakietACK(myDevice, pakietWyslany, ref pakietWyslany);
-                if (rezultat == RezultatFunkcji.Ok) return rezultat;
+                if (rezultat == RezultatFunkcji.Powodzenie) return rezultat;
             }
             return rezultat;
         }
@@ -255,7 +255,7 @@ namespace ObslugaUrzadzenia
         /// <returns>Status wykonania</returns>
         public static RezultatFunkcji Zapisz_JednaProba(HumanInterfaceDevice myDevice, byte[] typUrzadzenia, byte[] idUrzadzenia, int adresPierwszejKomorki, byte[] dane, out byte[] pakietUrzadzenia)
         {
-            RezultatFunkcji rezultat = RezultatFunkcji.Timeout;
+            RezultatFunkcji rezultat = RezultatFunkcji.BrakOdpowiedziPuszki;
 
             // After the call this output holds whatever WyslijPakietACK left in the shared buffer,
             // which is the reply when the exchange succeeds.
@@ -274,7 +274,7 @@ namespace ObslugaUrzadzenia
 
 
             rezultat = FunkcjePuszki.WyslijPakietACK(myDevice, pakietUrzadzenia, ref pakietUrzadzenia);
-            if (rezultat == RezultatFunkcji.Ok) return rezultat;
+            if (rezultat == RezultatFunkcji.Powodzenie) return rezultat;
 
 
             return rezultat;
@@ -292,7 +292,7 @@ namespace ObslugaUrzadzenia
         /// <returns>Status wykonania</returns>
         public static RezultatFunkcji Zapisz(HumanInterfaceDevice myDevice, byte[] typUrzadzenia, byte[] idUrzadzenia, int adresPierwszejKomorki, byte[] dane, out byte[] pakietUrzadzenia)
         {
-            RezultatFunkcji rezultat = RezultatFunkcji.Timeout;
+            RezultatFunkcji rezultat = RezultatFunkcji.BrakOdpowiedziPuszki;
 
             // This first allocation is replaced inside the loop; it only makes sure the out
             // parameter is assigned.
@@ -320,7 +320,7 @@ namespace ObslugaUrzadzenia
                 // On success or after the last failure, pakietUrzadzenia is the buffer from the
                 // last exchange.
                 rezultat = FunkcjePuszki.WyslijPakietACK(myDevice, pakietUrzadzenia, ref pakietUrzadzenia);
-                if (rezultat == RezultatFunkcji.Ok) return rezultat;
+                if (rezultat == RezultatFunkcji.Powodzenie) return rezultat;
 
             }
             return rezultat;
@@ -340,7 +340,7 @@ namespace ObslugaUrzadzenia
         {
 
 
-            RezultatFunkcji rezultat = RezultatFunkcji.Timeout;
+            RezultatFunkcji rezultat = RezultatFunkcji.BrakOdpowiedziPuszki;
 
             for (int i = 0; i < 3; i++)
             {
@@ -363,7 +363,7 @@ namespace ObslugaUrzadzenia
                 // 6.
                 rezultat = FunkcjePuszki.WyslijPakietACK(myDevice, pakietWyslany, ref pakietWyslany);
 
-                if (rezultat == RezultatFunkcji.Ok)
+                if (rezultat == RezultatFunkcji.Powodzenie)
                 {
                     odczytaneDane = new byte[liczbaBajtowDanych];
                     // Needs a reply of at least 6 + liczbaBajtowDanych bytes, otherwise Array.Copy
@@ -388,8 +388,8 @@ namespace ObslugaUrzadzenia
         /// <returns>Status wykonania</returns>
         public static RezultatFunkcji Wersja(HumanInterfaceDevice myDevice, byte[] typUrzadzenia, byte[] idUrzadzenia, out byte[] ver)
         {
-            // Starts as Ok but is always overwritten, because the loop runs at least once.
-            RezultatFunkcji rezultat = RezultatFunkcji.Ok;
+            // Starts as Powodzenie but is always overwritten, because the loop runs at least once.
+            RezultatFunkcji rezultat = RezultatFunkcji.Powodzenie;
 
             for (int i = 0; i < 3; i++)
             {
@@ -405,7 +405,7 @@ namespace ObslugaUrzadzenia
                 pakietWyslany[6] = (byte)KomendaUrzadzenia.Wersja;
 
                 rezultat = FunkcjePuszki.WyslijPakietACK(myDevice, pakietWyslany, ref pakietWyslany);
-                if (rezultat == RezultatFunkcji.Ok)
+                if (rezultat == RezultatFunkcji.Powodzenie)
                 {
                     // The version is reply bytes 6 and 7, in the order received.
                     ver = new byte[2] { pakietWyslany[6], pakietWyslany[7] };

@@ -376,7 +376,7 @@ namespace VallaDor.Models
             byte[] odczytanaWartosc;
 
             result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Odczytaj(myDevice, Klasa, ID_Byte, (ushort)Odbiornik.RejestryOdbiornika.NumerObiektu_LSB, 3, out odczytanaWartosc);
-            if (result == RezultatFunkcji.Pomyslnie)
+            if (result == RezultatFunkcji.Powodzenie)
             {
                 // The three bytes come from registers 36..38. Object number is little-endian, so
                 // 0x34, 0x12 gives 0x1234 = 4660. Entrance number is the third byte.
@@ -393,7 +393,7 @@ namespace VallaDor.Models
             byte[] odczytanaWartosc;
 
             result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Odczytaj(myDevice, Klasa, ID_Byte, (ushort)Odbiornik.RejestryOdbiornika.NazwaASCII_0, NazwaMaxLength, out odczytanaWartosc);
-            if (result == RezultatFunkcji.Pomyslnie)
+            if (result == RezultatFunkcji.Powodzenie)
                 Nazwa_Byte = odczytanaWartosc;
             else
                 Nazwa = "Błąd odczytu nazwy";
@@ -417,7 +417,7 @@ namespace VallaDor.Models
             }
             catch
             {
-                return RezultatFunkcji.Blad;
+                return RezultatFunkcji.Niepowodzenie;
             }
         }
 
@@ -435,10 +435,10 @@ namespace VallaDor.Models
 
             //ustawiam dostęp do pierwszej strony
             byte[] temp;
-            if (RezultatFunkcji.Pomyslnie == ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, 0xFFFF, new byte[] { 0x00 }, out temp))
+            if (RezultatFunkcji.Powodzenie == ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, 0xFFFF, new byte[] { 0x00 }, out temp))
             {
                 byte[] temp2;
-                if (RezultatFunkcji.Pomyslnie == ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, 0xFFFF, new byte[] { 0x01 }, out temp2))
+                if (RezultatFunkcji.Powodzenie == ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, 0xFFFF, new byte[] { 0x01 }, out temp2))
                 {
                     //jeśli udało się ustawić odpowiednio dostęp do pamięci
 
@@ -495,16 +495,16 @@ namespace VallaDor.Models
                     };
 
                     // A serial of all 0xFF or all 0x00 is an empty slot. The remote object is
-                    // still filled in, but the caller gets Blad, which ends the listing.
+                    // still filled in, but the caller gets Niepowodzenie, which ends the listing.
                     if ((SerialBytes[0] == 0xFF) && (SerialBytes[1] == 0xFF) && (SerialBytes[2] == 0xFF) && (SerialBytes[3] == 0xFF))
-                        return RezultatFunkcji.Blad;
+                        return RezultatFunkcji.Niepowodzenie;
                     if ((SerialBytes[0] == 0) && (SerialBytes[1] == 0) && (SerialBytes[2] == 0) && (SerialBytes[3] == 0))
-                        return RezultatFunkcji.Blad;
+                        return RezultatFunkcji.Niepowodzenie;
 
-                    return RezultatFunkcji.Pomyslnie;
+                    return RezultatFunkcji.Powodzenie;
                 }
             }
-            return RezultatFunkcji.BrakOdpowiedzi;
+            return RezultatFunkcji.BrakOdpowiedziPuszki;
         }
 
         public RezultatFunkcji UsunPilota(HumanInterfaceDevice myDevice, OdczytanyPilotOdbiornika pilotOdbiornika)
@@ -512,7 +512,7 @@ namespace VallaDor.Models
             // Command 0x20 deletes the remote by its four serial bytes. It is sent once, and the
             // entry leaves ListaPilotow only after the receiver confirms.
             RezultatFunkcji result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz_JednaProba(myDevice, Klasa, ID_Byte, 0xFFFF, new byte[] { 0x20, pilotOdbiornika.SerialByte[0], pilotOdbiornika.SerialByte[1], pilotOdbiornika.SerialByte[2], pilotOdbiornika.SerialByte[3] }, out byte[] replayFromDevice);
-            if (RezultatFunkcji.Pomyslnie == result)
+            if (RezultatFunkcji.Powodzenie == result)
                 ListaPilotow.Remove(pilotOdbiornika);
             return result;
         }
@@ -555,7 +555,7 @@ namespace VallaDor.Models
         /// <summary>
         /// Reads the whole receiver memory: 8 EEPROM blocks of 32 bytes (256 bytes), then the flash
         /// in 32-byte blocks. Each block gets up to 10 tries, and the first block that fails all 10
-        /// stops the backup with Blad.
+        /// stops the backup with Niepowodzenie.
         /// </summary>
         public RezultatFunkcji WczytajKopieOdbiornika(HumanInterfaceDevice myDevice, out byte[] flash, out byte[] eeprom, EventHandler updateProgressBarEventHandler, EventHandler closeProgressBarEventHandler)
         {
@@ -569,7 +569,7 @@ namespace VallaDor.Models
             eeprom = new byte[256];
 
 
-            RezultatFunkcji result = RezultatFunkcji.Pomyslnie;
+            RezultatFunkcji result = RezultatFunkcji.Powodzenie;
             bool okOdczyt;
             byte[] temp;
 
@@ -579,7 +579,7 @@ namespace VallaDor.Models
                 {
                     okOdczyt = false;
                     // The result is not checked, so temp must hold at least two bytes here.
-                    // Otherwise the catch returns Blad.
+                    // Otherwise the catch returns Niepowodzenie.
                     SprawdzWersjeOdbiornika(myDevice, out temp);
 
                     if (temp[1] >= 3)
@@ -599,7 +599,7 @@ namespace VallaDor.Models
                     for (int proba = 0; proba < 10; proba++)
                     {
                         //wczytaj 32 bajtową porcję z pamięć eeprom
-                        if (RezultatFunkcji.Pomyslnie == ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, 0xFFFF, new byte[] { 0x50, (byte)adres, (byte)(adres >> 8), (byte)(adres >> 16) }, out temp))
+                        if (RezultatFunkcji.Powodzenie == ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, 0xFFFF, new byte[] { 0x50, (byte)adres, (byte)(adres >> 8), (byte)(adres >> 16) }, out temp))
                         {
                             // Drop the 14-byte reply header and keep the 32 data bytes.
                             temp = temp.Skip(14).ToArray();
@@ -610,7 +610,7 @@ namespace VallaDor.Models
                     }
                     if (okOdczyt == false)
                     {
-                        result = RezultatFunkcji.Blad;
+                        result = RezultatFunkcji.Niepowodzenie;
                         return result;
                     }
 
@@ -629,7 +629,7 @@ namespace VallaDor.Models
                     for (int proba = 0; proba < 10; proba++)
                     {
                         //wczytaj 32 bajtową porcję z pamięć flash
-                        if (RezultatFunkcji.Pomyslnie == ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, 0xFFFF, new byte[] { 0x40, (byte)adres, (byte)(adres >> 8), (byte)(adres >> 16) }, out temp))
+                        if (RezultatFunkcji.Powodzenie == ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, 0xFFFF, new byte[] { 0x40, (byte)adres, (byte)(adres >> 8), (byte)(adres >> 16) }, out temp))
                         {
                             temp = temp.Skip(14).ToArray();
                             Array.Copy(temp, 0, flash, adres, 32);
@@ -639,7 +639,7 @@ namespace VallaDor.Models
                     }
                     if (okOdczyt == false)
                     {
-                        result = RezultatFunkcji.Blad;
+                        result = RezultatFunkcji.Niepowodzenie;
                         return result;
                     }
 
@@ -649,12 +649,12 @@ namespace VallaDor.Models
                     }));
                 }
 
-                result = RezultatFunkcji.Pomyslnie;
+                result = RezultatFunkcji.Powodzenie;
                 return result;
             }
             catch
             {
-                return RezultatFunkcji.Blad;
+                return RezultatFunkcji.Niepowodzenie;
             }
             finally
             {
@@ -673,7 +673,7 @@ namespace VallaDor.Models
         /// </summary>
         public void ZapiszKopieOdbiornika(HumanInterfaceDevice myDevice, byte[] flash, byte[] eeprom, EventHandler updateProgressBarEventHandler, EventHandler closeProgressBarEventHandler, EventHandler finishedEventHandler)
         {
-            RezultatFunkcji result = RezultatFunkcji.Pomyslnie;
+            RezultatFunkcji result = RezultatFunkcji.Powodzenie;
             bool zapisZakonczonyPomyslnie = false;
             try
             {
@@ -692,7 +692,7 @@ namespace VallaDor.Models
                 //usuwam wszystkie wpisy pilotów
                 for (int i = 0; i < 3; i++)
                 {
-                    if (RezultatFunkcji.Pomyslnie == ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, 0xFFFF, new byte[] { 0x80 }, out replyFromDevice))
+                    if (RezultatFunkcji.Powodzenie == ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, 0xFFFF, new byte[] { 0x80 }, out replyFromDevice))
                     {
                         okZapis = true;
                         break;
@@ -700,7 +700,7 @@ namespace VallaDor.Models
                 }
                 if (okZapis == false)
                 {
-                    result = RezultatFunkcji.BrakOdpowiedzi;
+                    result = RezultatFunkcji.BrakOdpowiedziPuszki;
                     return;
                 }
 
@@ -724,7 +724,7 @@ namespace VallaDor.Models
                     okZapis = false;
                     for (int proba = 0; proba < 5; proba++)
                     {
-                        if (RezultatFunkcji.Pomyslnie == ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, 0xFFFF, daneDoWyslania, out replyFromDevice))
+                        if (RezultatFunkcji.Powodzenie == ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, 0xFFFF, daneDoWyslania, out replyFromDevice))
                         {
                             okZapis = true;
                             break;
@@ -732,7 +732,7 @@ namespace VallaDor.Models
                     }
                     if (okZapis == false)
                     {
-                        result = RezultatFunkcji.Blad;
+                        result = RezultatFunkcji.Niepowodzenie;
                         return;
                     }
 
@@ -761,7 +761,7 @@ namespace VallaDor.Models
                     okZapis = false;
                     for (int proba = 0; proba < 5; proba++)
                     {
-                        if (RezultatFunkcji.Pomyslnie == ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, 0xFFFF, daneDoWyslania, out replyFromDevice))
+                        if (RezultatFunkcji.Powodzenie == ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, 0xFFFF, daneDoWyslania, out replyFromDevice))
                         {
                             okZapis = true;
                             break;
@@ -769,7 +769,7 @@ namespace VallaDor.Models
                     }
                     if (okZapis == false)
                     {
-                        result = RezultatFunkcji.Blad;
+                        result = RezultatFunkcji.Niepowodzenie;
                         return;
                     }
 
@@ -813,7 +813,7 @@ namespace VallaDor.Models
         /// </summary>
         private static RezultatFunkcji WybudzID(HumanInterfaceDevice myDevice, byte[] id)
         {
-            RezultatFunkcji resultWybudz = RezultatFunkcji.Pomyslnie;
+            RezultatFunkcji resultWybudz = RezultatFunkcji.Powodzenie;
             byte[] ramka = new byte[] { 0x01,
                     id[0],
                     id[1],
@@ -828,7 +828,7 @@ namespace VallaDor.Models
             for (int pr = 0; pr < 3; pr++)
             {
                 resultWybudz = ObslugaPuszki.FunkcjePuszki.WyslijPakietNACK(myDevice, ramkaHCS);
-                if (resultWybudz != RezultatFunkcji.Pomyslnie)
+                if (resultWybudz != RezultatFunkcji.Powodzenie)
                 {
                     return resultWybudz;
                 }
@@ -862,16 +862,16 @@ namespace VallaDor.Models
             RezultatFunkcji result;
             byte[] odczytanaWartosc;
             result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Odczytaj(myDevice, Klasa, ID_Byte, (ushort)Odbiornik.RejestryOdbiornika.ManufacturerNIP_0, 0x05, out odczytanaWartosc);
-            if (result == RezultatFunkcji.Pomyslnie)
+            if (result == RezultatFunkcji.Powodzenie)
             {
                 byte[] NIPpusty = new byte[5];
                 byte[] NIPznak = new byte[] { 0xFF, 0xFF, 0xFF, 0xFF, 0xFF };
                 byte[] NIPbytes = ManufacturerKeyGenerator.ConvertNIPStringToBytes(NIP);
 
                 if ((odczytanaWartosc.SequenceEqual(NIPbytes)) || (odczytanaWartosc.SequenceEqual(NIPpusty)) || (odczytanaWartosc.SequenceEqual(NIPznak)))
-                    return RezultatFunkcji.Pomyslnie;
+                    return RezultatFunkcji.Powodzenie;
 
-                return RezultatFunkcji.Blad;
+                return RezultatFunkcji.Niepowodzenie;
             }
             return result;
         }
@@ -880,9 +880,9 @@ namespace VallaDor.Models
         {
             RezultatFunkcji result;
             result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Wersja(myDevice, Klasa, ID_Byte, out ver);
-            if (result == RezultatFunkcji.Pomyslnie)
+            if (result == RezultatFunkcji.Powodzenie)
             {
-                return RezultatFunkcji.Pomyslnie;
+                return RezultatFunkcji.Powodzenie;
             }
             return result;
         }
@@ -894,20 +894,20 @@ namespace VallaDor.Models
         /// </summary>
         private RezultatFunkcji _SprawdzPin(HumanInterfaceDevice myDevice)
         {
-            RezultatFunkcji result = RezultatFunkcji.Pomyslnie;
+            RezultatFunkcji result = RezultatFunkcji.Powodzenie;
 
             byte[] CheckPin = new byte[2] { (byte)(((byte)(PIN[0] << 0) & 0x0F) + ((byte)(PIN[1] << 4) & 0xF0)),
                                             (byte)(((byte)(PIN[2] << 0) & 0x0F) + ((byte)(PIN[3] << 4) & 0xF0)) };
 
-            if ((result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, (ushort)RejestryOdbiornika.CheckPIN_LSB, CheckPin)) == RezultatFunkcji.Pomyslnie)
+            if ((result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, (ushort)RejestryOdbiornika.CheckPIN_LSB, CheckPin)) == RezultatFunkcji.Powodzenie)
             {
                 byte[] response0x0000;
-                if ((result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Odczytaj(myDevice, Klasa, ID_Byte, (ushort)RejestryOdbiornika.DostepZablokowanyPinem, 1, out response0x0000)) == RezultatFunkcji.Pomyslnie)
+                if ((result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Odczytaj(myDevice, Klasa, ID_Byte, (ushort)RejestryOdbiornika.DostepZablokowanyPinem, 1, out response0x0000)) == RezultatFunkcji.Powodzenie)
                 {
                     if (response0x0000[0] == 0x00)
-                        return RezultatFunkcji.Blad;
+                        return RezultatFunkcji.Niepowodzenie;
                     else
-                        return RezultatFunkcji.Pomyslnie;
+                        return RezultatFunkcji.Powodzenie;
                 }
                 else
                     return result;
@@ -918,7 +918,7 @@ namespace VallaDor.Models
 
         public bool SprawdzPin(HumanInterfaceDevice myDevice)
         {
-            return (_SprawdzPin(myDevice) == RezultatFunkcji.Pomyslnie);
+            return (_SprawdzPin(myDevice) == RezultatFunkcji.Powodzenie);
         }
 
         public RezultatFunkcji UstawPin(HumanInterfaceDevice myDevice)
@@ -926,7 +926,7 @@ namespace VallaDor.Models
             // The current PIN has to be accepted before a new one can be set. PIN is updated
             // locally only after the receiver accepts the write.
             if (SprawdzPin(myDevice) == false)
-                return RezultatFunkcji.Blad;
+                return RezultatFunkcji.Niepowodzenie;
 
             RezultatFunkcji result;
 
@@ -934,7 +934,7 @@ namespace VallaDor.Models
             byte[] CheckPin = new byte[2] { (byte)(((byte)(PINnew[0] << 0) & 0x0F) + ((byte)(PINnew[1] << 4) & 0xF0)),
                                             (byte)(((byte)(PINnew[2] << 0) & 0x0F) + ((byte)(PINnew[3] << 4) & 0xF0)) };
 
-            if ((result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, (ushort)RejestryOdbiornika.SetPIN_LSB, CheckPin)) == RezultatFunkcji.Pomyslnie)
+            if ((result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, (ushort)RejestryOdbiornika.SetPIN_LSB, CheckPin)) == RezultatFunkcji.Powodzenie)
             {
                 for (int i = 0; i < 4; i++)
                     PIN[i] = PINnew[i];
@@ -950,7 +950,7 @@ namespace VallaDor.Models
 
             // The seed goes to the receiver before the dongle switches to encryption, so both
             // sides use the same seed. If the receiver write fails, the dongle stays unencrypted.
-            if ((result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, (ushort)RejestryOdbiornika.SzyfrowanieSeed_0, seed)) != RezultatFunkcji.Pomyslnie)
+            if ((result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, (ushort)RejestryOdbiornika.SzyfrowanieSeed_0, seed)) != RezultatFunkcji.Powodzenie)
                 return result;
             else
                 return ObslugaPuszki.UstawieniaPuszki.WlaczSzyfrowanieTransmisji(myDevice, seed);
@@ -972,7 +972,7 @@ namespace VallaDor.Models
             byte[] odczytanaWartosc;
 
             result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Odczytaj(myDevice, Klasa, ID_Byte, (ushort)RejestryOdbiornika.KalendarzDniWolne_nPracuje, Kalendarz.Size(), out odczytanaWartosc);
-            if (result == RezultatFunkcji.Pomyslnie)
+            if (result == RezultatFunkcji.Powodzenie)
                 Kalendarz.Import(odczytanaWartosc);
 
             return result;
@@ -998,9 +998,9 @@ namespace VallaDor.Models
 
             byte[] dane = Export();
             if (dane == null)
-                return RezultatFunkcji.Blad;
+                return RezultatFunkcji.Niepowodzenie;
 
-            if ((result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, (ushort)RejestryOdbiornika.AktualnaGodzina, dane.Take(blokDanych1Len).ToArray())) == RezultatFunkcji.Pomyslnie)
+            if ((result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, (ushort)RejestryOdbiornika.AktualnaGodzina, dane.Take(blokDanych1Len).ToArray())) == RezultatFunkcji.Powodzenie)
                 return ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, (ushort)RejestryOdbiornika.AktualnaGodzina + blokDanych1Len, dane.Skip(blokDanych1Len).ToArray());
             return result;
         }
@@ -1017,12 +1017,12 @@ namespace VallaDor.Models
             int blokDanych2Len = 45 - blokDanych1Len;
             RezultatFunkcji result;
             byte[] blokDanych1;
-            if ((result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Odczytaj(myDevice, Klasa, ID_Byte, (ushort)RejestryOdbiornika.LiczbaZarejestrowanychPilotow_LSB, blokDanych1Len, out blokDanych1)) == RezultatFunkcji.Pomyslnie)
+            if ((result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Odczytaj(myDevice, Klasa, ID_Byte, (ushort)RejestryOdbiornika.LiczbaZarejestrowanychPilotow_LSB, blokDanych1Len, out blokDanych1)) == RezultatFunkcji.Powodzenie)
             {
                 byte[] blokDanych2;
-                if ((result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Odczytaj(myDevice, Klasa, ID_Byte, (ushort)RejestryOdbiornika.LiczbaZarejestrowanychPilotow_LSB + blokDanych1Len, blokDanych2Len, out blokDanych2)) == RezultatFunkcji.Pomyslnie)
+                if ((result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Odczytaj(myDevice, Klasa, ID_Byte, (ushort)RejestryOdbiornika.LiczbaZarejestrowanychPilotow_LSB + blokDanych1Len, blokDanych2Len, out blokDanych2)) == RezultatFunkcji.Powodzenie)
                 {
-                    if ((result = OdczytajNazwe(myDevice)) == RezultatFunkcji.Pomyslnie)
+                    if ((result = OdczytajNazwe(myDevice)) == RezultatFunkcji.Powodzenie)
                     {
                         byte[] dane = new byte[80];
                         Array.Copy(blokDanych1, 0, dane, 27, blokDanych1.Length);
@@ -1080,7 +1080,7 @@ namespace VallaDor.Models
         /// <summary>
         /// Builds an 81-byte image indexed by register number, then returns it from register 31
         /// onward. Any exception, such as a null Obiekt or Wjazd, returns null, and Przeslij then
-        /// reports Blad.
+        /// reports Niepowodzenie.
         /// </summary>
         private byte[] Export()
         {

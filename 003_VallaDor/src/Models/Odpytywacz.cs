@@ -69,24 +69,24 @@ namespace VallaDor.Models
             {
                 if (dev.Connect() == true)
                 {
-                    if (UstawieniaPuszki.ZmienRadio(dev, RejestryPuszki.Radio.HCS_TRYB_NASLUCH) != WspolneKlasy.RezultatFunkcji.Sukces)
+                    if (UstawieniaPuszki.ZmienRadio(dev, RejestryPuszki.Radio.HCS_TRYB_NASLUCH) != WspolneKlasy.RezultatFunkcji.Powodzenie)
                     {
                         return false;
                     }
 
-                    if (FunkcjePuszki.ResetujRadio(dev) != WspolneKlasy.RezultatFunkcji.Sukces)
+                    if (FunkcjePuszki.ResetujRadio(dev) != WspolneKlasy.RezultatFunkcji.Powodzenie)
                     {
                         return false;
                     }
 
-                    if (UstawieniaPuszki.WylaczSzyfrowanieTransmisji(dev) != WspolneKlasy.RezultatFunkcji.Sukces)
+                    if (UstawieniaPuszki.WylaczSzyfrowanieTransmisji(dev) != WspolneKlasy.RezultatFunkcji.Powodzenie)
                     {
                         return false;
                     }
 
                     // The radio is put into packet mode before the payload length is set, so that
                     // later write is not overwritten by this register set.
-                    if (FunkcjePuszki.UstawRejestryRadia(dev, UstawieniaHCS.RejestryRadiaWysylanieJakoPakiet) != WspolneKlasy.RezultatFunkcji.Sukces)
+                    if (FunkcjePuszki.UstawRejestryRadia(dev, UstawieniaHCS.RejestryRadiaWysylanieJakoPakiet) != WspolneKlasy.RezultatFunkcji.Powodzenie)
                     {
                         return false;
                     }
@@ -100,31 +100,31 @@ namespace VallaDor.Models
                         }
                     };
 
-                    if (FunkcjePuszki.UstawRejestryRadia(dev, ustawienia_rejestrRadia) != WspolneKlasy.RezultatFunkcji.Sukces)
+                    if (FunkcjePuszki.UstawRejestryRadia(dev, ustawienia_rejestrRadia) != WspolneKlasy.RezultatFunkcji.Powodzenie)
                     {
                         return false;
                     }
 
                     // Timeout is set before Wybudz, so the wake-up waits
                     // SearchingTimeOutWybudzanie_ms.
-                    if (UstawieniaPuszki.ZmienTimeOut(dev, Odbiornik.SearchingTimeOutWybudzanie_ms) != WspolneKlasy.RezultatFunkcji.Sukces)
+                    if (UstawieniaPuszki.ZmienTimeOut(dev, Odbiornik.SearchingTimeOutWybudzanie_ms) != WspolneKlasy.RezultatFunkcji.Powodzenie)
                     {
                         return false;
                     }
 
-                    if (urzadzenie.Wybudz(dev) != WspolneKlasy.RezultatFunkcji.Sukces)
+                    if (urzadzenie.Wybudz(dev) != WspolneKlasy.RezultatFunkcji.Powodzenie)
                     {
                         return false;
                     }
 
                     // After wake-up the radio is switched to the service configuration that OdezwijSie
                     // uses.
-                    if (FunkcjePuszki.UstawRejestryRadia(dev, Odbiornik.konfiguracjaRadiaSerwisowa) != WspolneKlasy.RezultatFunkcji.Sukces)
+                    if (FunkcjePuszki.UstawRejestryRadia(dev, Odbiornik.konfiguracjaRadiaSerwisowa) != WspolneKlasy.RezultatFunkcji.Powodzenie)
                     {
                         return false;
                     }
                 
-                    if (urzadzenie.OdezwijSie(dev) != WspolneKlasy.RezultatFunkcji.Sukces)
+                    if (urzadzenie.OdezwijSie(dev) != WspolneKlasy.RezultatFunkcji.Powodzenie)
                     {
                         return false;
                     }

@@ -89,20 +89,20 @@ namespace VallaDor.Models
                     return;
                 }
 
-                if (UstawieniaPuszki.ZmienRadio(_hid, RejestryPuszki.Radio.serwisowy) != RezultatFunkcji.Sukces)
+                if (UstawieniaPuszki.ZmienRadio(_hid, RejestryPuszki.Radio.serwisowy) != RezultatFunkcji.Powodzenie)
                 {
                     ErrorHandler();
                     return;
                 }
 
 
-                if (FunkcjePuszki.ResetujRadio(_hid) != RezultatFunkcji.Sukces)
+                if (FunkcjePuszki.ResetujRadio(_hid) != RezultatFunkcji.Powodzenie)
                 {
                     ErrorHandler();
                     return;
                 }
 
-                if (UstawieniaPuszki.WylaczSzyfrowanieTransmisji(_hid) != RezultatFunkcji.Sukces)
+                if (UstawieniaPuszki.WylaczSzyfrowanieTransmisji(_hid) != RezultatFunkcji.Powodzenie)
                 {
                     ErrorHandler();
                     return;
@@ -117,7 +117,7 @@ namespace VallaDor.Models
                     {
                         loopCount++;
 
-                        if (FunkcjePuszki.UstawRejestryRadia(_hid, UstawieniaHCS.RejestryRadiaWysylanieJakoPakiet) != RezultatFunkcji.Sukces)
+                        if (FunkcjePuszki.UstawRejestryRadia(_hid, UstawieniaHCS.RejestryRadiaWysylanieJakoPakiet) != RezultatFunkcji.Powodzenie)
                         {
                             ErrorHandler();
                             return;
@@ -128,7 +128,7 @@ namespace VallaDor.Models
                     new UstawienieRejestru {Adres = RejestryRadia_FSK_OOK.REG_PAYLOADLENGTH, Wartosc=36},
                        };
 
-                        if (FunkcjePuszki.UstawRejestryRadia(_hid, ustawienieRejestru) != RezultatFunkcji.Sukces)
+                        if (FunkcjePuszki.UstawRejestryRadia(_hid, ustawienieRejestru) != RezultatFunkcji.Powodzenie)
                         {
                             ErrorHandler();
                             return;
@@ -136,32 +136,32 @@ namespace VallaDor.Models
 
 
 
-                        if (UstawieniaRadia.UstawNowaMocNadawania(_hid, OutputPower[i]) != RezultatFunkcji.Sukces)
+                        if (UstawieniaRadia.UstawNowaMocNadawania(_hid, OutputPower[i]) != RezultatFunkcji.Powodzenie)
                         {
                             ErrorHandler();
                             return;
                         }
 
-                        if (UstawieniaPuszki.ZmienTimeOut(_hid, Odbiornik.SearchingTimeOutWybudzanie_ms) != RezultatFunkcji.Sukces)
+                        if (UstawieniaPuszki.ZmienTimeOut(_hid, Odbiornik.SearchingTimeOutWybudzanie_ms) != RezultatFunkcji.Powodzenie)
                         {
                             ErrorHandler();
                             return;
                         }
 
-                        if (Odbiornik.WybudzWszystkieUrzadzenia(_hid) != RezultatFunkcji.Sukces)
+                        if (Odbiornik.WybudzWszystkieUrzadzenia(_hid) != RezultatFunkcji.Powodzenie)
                         {
                             ErrorHandler();
                             return;
                         }
 
 
-                        if (FunkcjePuszki.UstawRejestryRadia(_hid, Odbiornik.konfiguracjaRadiaSerwisowa) != RezultatFunkcji.Sukces)
+                        if (FunkcjePuszki.UstawRejestryRadia(_hid, Odbiornik.konfiguracjaRadiaSerwisowa) != RezultatFunkcji.Powodzenie)
                         {
                             ErrorHandler();
                             return;
                         }
 
-                        if (UstawieniaPuszki.ZmienTimeOut(_hid, Odbiornik.SearchingTimeOutAnswer_ms) != RezultatFunkcji.Sukces)
+                        if (UstawieniaPuszki.ZmienTimeOut(_hid, Odbiornik.SearchingTimeOutAnswer_ms) != RezultatFunkcji.Powodzenie)
                         {
                             ErrorHandler();
                             return;
@@ -212,7 +212,7 @@ namespace VallaDor.Models
 
             for (int i = 0; i < 256; i++)
             {
-                if (ObslugaUrzadzenia.FunkcjeUrzadzenia.PrzedstawSie(_hid, Odbiornik.Klasa, new byte[] { IdTransmisji[0], IdTransmisji[1], IdTransmisji[2], (byte)i }, out DaneOdbiornika) == RezultatFunkcji.Sukces)
+                if (ObslugaUrzadzenia.FunkcjeUrzadzenia.PrzedstawSie(_hid, Odbiornik.Klasa, new byte[] { IdTransmisji[0], IdTransmisji[1], IdTransmisji[2], (byte)i }, out DaneOdbiornika) == RezultatFunkcji.Powodzenie)
                 {
 
                     byte[] nr_rdo = new byte[] { DaneOdbiornika[0], DaneOdbiornika[1], DaneOdbiornika[2], DaneOdbiornika[3] };
@@ -253,7 +253,7 @@ namespace VallaDor.Models
                     if (znalezioneOdbiorniki[i].Virtual)
                         continue;
 
-                    if (FunkcjePuszki.UstawRejestryRadia(_hid, UstawieniaHCS.RejestryRadiaWysylanieJakoPakiet) != RezultatFunkcji.Sukces)
+                    if (FunkcjePuszki.UstawRejestryRadia(_hid, UstawieniaHCS.RejestryRadiaWysylanieJakoPakiet) != RezultatFunkcji.Powodzenie)
                     {
                         ErrorHandler();
                         return;
@@ -264,54 +264,54 @@ namespace VallaDor.Models
                     new UstawienieRejestru {Adres = RejestryRadia_FSK_OOK.REG_PAYLOADLENGTH, Wartosc=36},
                    };
 
-                    if (FunkcjePuszki.UstawRejestryRadia(_hid, ustawienieRejestru) != RezultatFunkcji.Sukces)
+                    if (FunkcjePuszki.UstawRejestryRadia(_hid, ustawienieRejestru) != RezultatFunkcji.Powodzenie)
                     {
                         ErrorHandler();
                         return;
                     }
 
-                    if (UstawieniaRadia.UstawNowaMocNadawania(_hid, OutputPower[OutputPowerCount - 1]) != RezultatFunkcji.Sukces)
-                    {
-                        ErrorHandler();
-                        return;
-                    }
-
-
-                    if (UstawieniaPuszki.ZmienTimeOut(_hid, Odbiornik.SearchingTimeOutWybudzanie_ms) != RezultatFunkcji.Sukces)
+                    if (UstawieniaRadia.UstawNowaMocNadawania(_hid, OutputPower[OutputPowerCount - 1]) != RezultatFunkcji.Powodzenie)
                     {
                         ErrorHandler();
                         return;
                     }
 
 
-
-                    if (znalezioneOdbiorniki[i].Wybudz(_hid) != RezultatFunkcji.Sukces)
+                    if (UstawieniaPuszki.ZmienTimeOut(_hid, Odbiornik.SearchingTimeOutWybudzanie_ms) != RezultatFunkcji.Powodzenie)
                     {
                         ErrorHandler();
                         return;
                     }
 
 
-                    if (FunkcjePuszki.UstawRejestryRadia(_hid, Odbiornik.konfiguracjaRadiaSerwisowa) != RezultatFunkcji.Sukces)
+
+                    if (znalezioneOdbiorniki[i].Wybudz(_hid) != RezultatFunkcji.Powodzenie)
                     {
                         ErrorHandler();
                         return;
                     }
 
 
-                    if (UstawieniaPuszki.ZmienTimeOut(_hid, Odbiornik.ReadingTimeOut_ms) != RezultatFunkcji.Sukces)
+                    if (FunkcjePuszki.UstawRejestryRadia(_hid, Odbiornik.konfiguracjaRadiaSerwisowa) != RezultatFunkcji.Powodzenie)
                     {
                         ErrorHandler();
                         return;
                     }
 
 
-                    if (znalezioneOdbiorniki[i].OdczytajNumerObiektuIWjazdu(_hid) != RezultatFunkcji.Sukces)
+                    if (UstawieniaPuszki.ZmienTimeOut(_hid, Odbiornik.ReadingTimeOut_ms) != RezultatFunkcji.Powodzenie)
                     {
                         ErrorHandler();
                         return;
                     }
-                    if (znalezioneOdbiorniki[i].OdczytajNazwe(_hid) == RezultatFunkcji.Sukces)
+
+
+                    if (znalezioneOdbiorniki[i].OdczytajNumerObiektuIWjazdu(_hid) != RezultatFunkcji.Powodzenie)
+                    {
+                        ErrorHandler();
+                        return;
+                    }
+                    if (znalezioneOdbiorniki[i].OdczytajNazwe(_hid) == RezultatFunkcji.Powodzenie)
                     {
                         ReadNameOfOdbiornikEventHandler(znalezioneOdbiorniki[i], null);
                     }

@@ -601,7 +601,7 @@ namespace VallaDor.Models
                 FunkcjePuszki.WyslijPakietNACK(Device, new byte[] { 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff });
                 FunkcjePuszki.UstawRejestryRadia(Device, UstawieniaBootloader.Transmisja);
 
-                if (FunkcjePuszki.WyslijPakietACK(Device, new byte[] { (byte)BootloaderCommand.COMMAND_READ_ID, 0, 0 }, ref response_data) == RezultatFunkcji.Sukces)
+                if (FunkcjePuszki.WyslijPakietACK(Device, new byte[] { (byte)BootloaderCommand.COMMAND_READ_ID, 0, 0 }, ref response_data) == RezultatFunkcji.Powodzenie)
                 {
                     // Response bytes: [1] is the application argument and [3]/[4] are the ID. Data
                     // payloads in later reads start at index 3.
@@ -713,7 +713,7 @@ namespace VallaDor.Models
             for (int i = 0; i < BOOTLOADER_LiczbaProbPaczki; i++)
             {
                 //Request for data
-                if (FunkcjePuszki.WyslijPakietACK(Device, CHECK_NIP, ref dane) == RezultatFunkcji.Sukces)
+                if (FunkcjePuszki.WyslijPakietACK(Device, CHECK_NIP, ref dane) == RezultatFunkcji.Powodzenie)
                 {
                     //Get data
                     var dane_nip_w_pilocie = ManufacturerKeyGenerator.ConvertNIPStringToBytes(_NIP_string);
@@ -747,7 +747,7 @@ namespace VallaDor.Models
             for (int i = 0; i < BOOTLOADER_LiczbaProbPaczki; i++)
             {
                 //Request for data
-                if (FunkcjePuszki.WyslijPakietACK(Device, CHECK_NIP, ref dane) == RezultatFunkcji.Sukces)
+                if (FunkcjePuszki.WyslijPakietACK(Device, CHECK_NIP, ref dane) == RezultatFunkcji.Powodzenie)
                 {
                     //Get data
                     byte[] dane_podpis_w_pilocie = dane.Skip(19).Take(15).ToArray();
@@ -868,7 +868,7 @@ namespace VallaDor.Models
                         FunkcjePuszki.UstawRejestryRadia(Device, UstawieniaBootloader.Transmisja);
                     }
 
-                    if (FunkcjePuszki.WyslijPakietACK(Device, command, ref bootloaderResponse) == RezultatFunkcji.Sukces)
+                    if (FunkcjePuszki.WyslijPakietACK(Device, command, ref bootloaderResponse) == RezultatFunkcji.Powodzenie)
                     {
                         sukces = true;
                         break;
@@ -916,7 +916,7 @@ namespace VallaDor.Models
                         FunkcjePuszki.UstawRejestryRadia(Device, UstawieniaBootloader.Transmisja);
                     }
 
-                    if (FunkcjePuszki.WyslijPakietACK(Device, command, ref bootloaderResponse) == RezultatFunkcji.Sukces)
+                    if (FunkcjePuszki.WyslijPakietACK(Device, command, ref bootloaderResponse) == RezultatFunkcji.Powodzenie)
                     {
                         for (int j = 0; j < 32; j++)
                             EEPROM[i + j] = bootloaderResponse[j + 1 + 2];

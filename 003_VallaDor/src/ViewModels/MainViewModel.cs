@@ -244,7 +244,7 @@ namespace VallaDor.ViewModels
                 byte[] flash, eeprom;
                 RezultatFunkcji wynik = odbiornik.WczytajKopieOdbiornika(puszka, out flash, out eeprom, postep, zamknij);
                 // Plik kopii: 256 bajtów EEPROM, po nich pamięć flash
-                if (wynik == RezultatFunkcji.Pomyslnie)
+                if (wynik == RezultatFunkcji.Powodzenie)
                     File.WriteAllBytes(plik, eeprom.Concat(flash).ToArray());
                 Komunikat = "Kopia pamięci odbiornika: " + TekstRezultatu(wynik);
             });
@@ -357,9 +357,9 @@ namespace VallaDor.ViewModels
                 return;
             byte[] wersja;
             RezultatFunkcji wynik = odbiornik.Wczytaj(puszka);
-            if (wynik == RezultatFunkcji.Pomyslnie)
+            if (wynik == RezultatFunkcji.Powodzenie)
                 wynik = odbiornik.WczytajKonfiguracjeKalendarza(puszka);
-            if (wynik == RezultatFunkcji.Pomyslnie && (wynik = odbiornik.SprawdzWersjeOdbiornika(puszka, out wersja)) == RezultatFunkcji.Pomyslnie)
+            if (wynik == RezultatFunkcji.Powodzenie && (wynik = odbiornik.SprawdzWersjeOdbiornika(puszka, out wersja)) == RezultatFunkcji.Powodzenie)
                 WersjaOdbiornika = wersja[0] + "." + wersja[1];
             puszka.Dispose();
             Komunikat = "Odczyt danych odbiornika: " + TekstRezultatu(wynik);
@@ -379,16 +379,16 @@ namespace VallaDor.ViewModels
             if ((puszka = PolaczZOdbiornikiem(odbiornik)) == null)
                 return;
             RezultatFunkcji wynik = odbiornik.SprawdzNIP(puszka, NIP);
-            if (wynik == RezultatFunkcji.Pomyslnie)
+            if (wynik == RezultatFunkcji.Powodzenie)
                 wynik = odbiornik.Przeslij(puszka);
-            if (wynik == RezultatFunkcji.Pomyslnie && odbiornik.NazwaNew != string.Empty)
+            if (wynik == RezultatFunkcji.Powodzenie && odbiornik.NazwaNew != string.Empty)
                 wynik = odbiornik.ZapiszNazwe(puszka);
-            if (wynik == RezultatFunkcji.Pomyslnie)
+            if (wynik == RezultatFunkcji.Powodzenie)
                 wynik = odbiornik.PrzeslijKonfiguracjeKalendarza(puszka);
-            if (wynik == RezultatFunkcji.Pomyslnie && nowyPin != null)
+            if (wynik == RezultatFunkcji.Powodzenie && nowyPin != null)
             {
                 nowyPin.CopyTo(odbiornik.PINnew, 0);
-                if ((wynik = odbiornik.UstawPin(puszka)) == RezultatFunkcji.Pomyslnie)
+                if ((wynik = odbiornik.UstawPin(puszka)) == RezultatFunkcji.Powodzenie)
                 {
                     Pin = NowyPin;
                     NowyPin = string.Empty;
@@ -421,15 +421,15 @@ namespace VallaDor.ViewModels
                 var piloty = new ObservableCollection<OdczytanyPilotOdbiornika>();
                 OdczytanyPilotOdbiornika pilot;
                 RezultatFunkcji wynik;
-                while ((wynik = odbiornik.WczytajKolejnegoPilota(puszka, out pilot)) == RezultatFunkcji.Pomyslnie)
+                while ((wynik = odbiornik.WczytajKolejnegoPilota(puszka, out pilot)) == RezultatFunkcji.Powodzenie)
                 {
                     pilot.LiczbaPorzadkowa = piloty.Count + 1;
                     piloty.Add(pilot);
                 }
                 puszka.Dispose();
                 _Dispatcher.BeginInvoke((Action)(() => odbiornik.ListaPilotow = piloty));
-                // Lista kończy się pustym miejscem (Blad); brak odpowiedzi przerywa odczyt
-                Komunikat = wynik == RezultatFunkcji.Blad ? "Odczytane piloty: " + piloty.Count : "Odczyt pilotów: " + TekstRezultatu(wynik);
+                // Lista kończy się pustym miejscem (Niepowodzenie); brak odpowiedzi przerywa odczyt
+                Komunikat = wynik == RezultatFunkcji.Niepowodzenie ? "Odczytane piloty: " + piloty.Count : "Odczyt pilotów: " + TekstRezultatu(wynik);
             }).Start();
         }
 
@@ -483,7 +483,7 @@ namespace VallaDor.ViewModels
                 return;
             RezultatFunkcji wynik = komenda(odbiornik, puszka, pilot);
             puszka.Dispose();
-            if (wynik == RezultatFunkcji.Pomyslnie && poPowodzeniu != null)
+            if (wynik == RezultatFunkcji.Powodzenie && poPowodzeniu != null)
                 poPowodzeniu(pilot);
             Komunikat = nazwa + ": " + TekstRezultatu(wynik);
         }
