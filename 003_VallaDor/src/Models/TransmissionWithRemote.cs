@@ -580,7 +580,7 @@ namespace VallaDor.Models
         private bool Szukaj_CMOSTEK_Dwuklik_Bootloader()
         {
             //Configure TimeOut:
-            UstawieniaPuszki.ZmienTimeOut(Device, BOOTLOADER_LiczbaProbPaczki);
+            UstawieniaPuszki.ZmienTimeOut(Device, BOOTLOADER_TimeOut_Read_ID);
 
             //Set Bootloader FrequencyConfig:
             FunkcjePuszki.UstawRejestryRadia(Device, UstawieniaBootloader.WybudzeniePilota);
@@ -707,7 +707,7 @@ namespace VallaDor.Models
             // Reads from address 0xE0 = 3 + 221, the manufacturer block, whose first 5 bytes are
             // the NIP written by GenerujDanePilota.
             byte[] CHECK_NIP = new byte[] { (byte)BootloaderCommand.COMMAND_Read_EEPROM, 0xE0, 0 };
-            UstawieniaPuszki.ZmienTimeOut(Device, 100); // BOOTLOADER_TimeOut_Read_EEPROM
+            UstawieniaPuszki.ZmienTimeOut(Device, BOOTLOADER_TimeOut_Read_EEPROM);
 
             byte[] dane = null;
             for (int i = 0; i < BOOTLOADER_LiczbaProbPaczki; i++)
@@ -740,14 +740,14 @@ namespace VallaDor.Models
         /// </summary>
         private bool Check_IfThereIsThePodpis()
         {
-            byte[] CHECK_NIP = new byte[] { (byte)BootloaderCommand.COMMAND_Read_EEPROM, 0x03, 0 };
-            UstawieniaPuszki.ZmienTimeOut(Device, 100); // BOOTLOADER_TimeOut_Read_EEPROM
+            byte[] CHECK_PODPIS = new byte[] { (byte)BootloaderCommand.COMMAND_Read_EEPROM, 0x03, 0 };
+            UstawieniaPuszki.ZmienTimeOut(Device, BOOTLOADER_TimeOut_Read_EEPROM);
 
             byte[] dane = null;
             for (int i = 0; i < BOOTLOADER_LiczbaProbPaczki; i++)
             {
                 //Request for data
-                if (FunkcjePuszki.WyslijPakietACK(Device, CHECK_NIP, ref dane) == RezultatFunkcji.Powodzenie)
+                if (FunkcjePuszki.WyslijPakietACK(Device, CHECK_PODPIS, ref dane) == RezultatFunkcji.Powodzenie)
                 {
                     //Get data
                     byte[] dane_podpis_w_pilocie = dane.Skip(19).Take(15).ToArray();
@@ -776,7 +776,7 @@ namespace VallaDor.Models
         private bool PrzeslijDaneDoPilota_Dwuklik_Bootloader()
         {
             //Save TimeOut
-            ushort actuallTimeOut = BOOTLOADER_LiczbaProbPaczki;
+            ushort actuallTimeOut = BOOTLOADER_TimeOut_Read_ID;
 
             #region Prepare commands
             // A stack sends commands in reverse order of pushing. The tail chunk goes first, then
@@ -833,17 +833,17 @@ namespace VallaDor.Models
                 switch ((BootloaderCommand)command[0])
                 {
                     //Enter to bootloader mode
-                    case BootloaderCommand.COMMAND_READ_ID: newTimeOut = BOOTLOADER_LiczbaProbPaczki; break;
+                    case BootloaderCommand.COMMAND_READ_ID: newTimeOut = BOOTLOADER_TimeOut_Read_ID; break;
 
                     //Erase page
                     case BootloaderCommand.COMMAND_ERASE: newTimeOut = BOOTLOADER_TimeOut_Erase; break;
 
                     //Config
-                    case BootloaderCommand.COMMAND_WRITE_FLASH: newTimeOut = BOOTLOADER_LiczbaProbPaczki; break;
-                    case BootloaderCommand.COMMAND_WRITE_CONFIG: newTimeOut = BOOTLOADER_LiczbaProbPaczki; break;
+                    case BootloaderCommand.COMMAND_WRITE_FLASH: newTimeOut = BOOTLOADER_TimeOut_WriteFlash; break;
+                    case BootloaderCommand.COMMAND_WRITE_CONFIG: newTimeOut = BOOTLOADER_TimeOut_WriteConfig; break;
 
                     //Write buffer
-                    case BootloaderCommand.COMMAND_WRITE_EEPROM: newTimeOut = BOOTLOADER_LiczbaProbPaczki; break;
+                    case BootloaderCommand.COMMAND_WRITE_EEPROM: newTimeOut = BOOTLOADER_TimeOut_WriteEEPROM; break;
                     case BootloaderCommand.COMMAND_ACCEPT_EEPROM: newTimeOut = BOOTLOADER_TimeOut_AcceptEEPROM; break;
                     case BootloaderCommand.COMMAND_Read_EEPROM: newTimeOut = BOOTLOADER_TimeOut_Read_EEPROM; break;
                 }
@@ -883,7 +883,7 @@ namespace VallaDor.Models
 
                 // Progress is the share of commands already sent, passed as the sender object.
                 // With 9 commands, the first send reports 1/9 and the last reports 9/9.
-                UpdateProgressBarEventHandler?.Invoke(((double)(logSteps - BOOTLOADER_Command_WriteEEPROM.Count()) / (logSteps)), null);
+                UpdateProgressBarEventHandler?.Invoke((logSteps - BOOTLOADER_Command_WriteEEPROM.Count()) / logSteps, null);
             }
             #endregion
 
@@ -896,7 +896,7 @@ namespace VallaDor.Models
             EEPROM = new byte[256];
 
             //Configure TimeOut:
-            UstawieniaPuszki.ZmienTimeOut(Device, 100); // BOOTLOADER_TimeOut_Read_EEPROM
+            UstawieniaPuszki.ZmienTimeOut(Device, BOOTLOADER_TimeOut_Read_EEPROM);
 
             #region Send prepered commands
             byte[] bootloaderResponse = null;
