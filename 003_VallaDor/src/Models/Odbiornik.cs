@@ -434,22 +434,22 @@ namespace VallaDor.Models
             OdczytanyPilotOdbiornika = new OdczytanyPilotOdbiornika();
 
             //ustawiam dostęp do pierwszej strony
-            byte[] temp;
-            if (RezultatFunkcji.Powodzenie == ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, 0xFFFF, new byte[] { 0x00 }, out temp))
+            byte[] pierwszaCzesc;
+            if (RezultatFunkcji.Powodzenie == ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, 0xFFFF, new byte[] { 0x00 }, out pierwszaCzesc))
             {
-                byte[] temp2;
-                if (RezultatFunkcji.Powodzenie == ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, 0xFFFF, new byte[] { 0x01 }, out temp2))
+                byte[] drugaCzesc;
+                if (RezultatFunkcji.Powodzenie == ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, 0xFFFF, new byte[] { 0x01 }, out drugaCzesc))
                 {
                     //jeśli udało się ustawić odpowiednio dostęp do pamięci
 
                     //pierwszą część strony
-                    temp = temp.Skip(14).ToArray();
+                    pierwszaCzesc = pierwszaCzesc.Skip(14).ToArray();
                     // Every reply carries 14 header bytes before the payload. Part one gives 35
                     // payload bytes and part two gives 25, for 60 in total.
-                    Array.Copy(temp, 0, odpowiedzZeStrony, 0, 35);
+                    Array.Copy(pierwszaCzesc, 0, odpowiedzZeStrony, 0, 35);
                     //drugą część strony
-                    temp2 = temp2.Skip(14).ToArray();
-                    Array.Copy(temp2, 0, odpowiedzZeStrony, 35, 25);
+                    drugaCzesc = drugaCzesc.Skip(14).ToArray();
+                    Array.Copy(drugaCzesc, 0, odpowiedzZeStrony, 35, 25);
 
                     // Page layout: serial 0..3, signature 4..19, description 20..51, expiry
                     // 54..55, lock 56, sector 57..58, position 59.
@@ -511,7 +511,7 @@ namespace VallaDor.Models
         {
             // Command 0x20 deletes the remote by its four serial bytes. It is sent once, and the
             // entry leaves ListaPilotow only after the receiver confirms.
-            RezultatFunkcji result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz_JednaProba(myDevice, Klasa, ID_Byte, 0xFFFF, new byte[] { 0x20, pilotOdbiornika.SerialByte[0], pilotOdbiornika.SerialByte[1], pilotOdbiornika.SerialByte[2], pilotOdbiornika.SerialByte[3] }, out byte[] replayFromDevice);
+            RezultatFunkcji result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz_JednaProba(myDevice, Klasa, ID_Byte, 0xFFFF, new byte[] { 0x20, pilotOdbiornika.SerialByte[0], pilotOdbiornika.SerialByte[1], pilotOdbiornika.SerialByte[2], pilotOdbiornika.SerialByte[3] }, out byte[] replyFromDevice);
             if (RezultatFunkcji.Powodzenie == result)
                 ListaPilotow.Remove(pilotOdbiornika);
             return result;
@@ -532,7 +532,7 @@ namespace VallaDor.Models
                 if (opisBytes.Length > i)
                     output[daneDoWyslania.Length + i] = opisBytes[i];
 
-            RezultatFunkcji result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz_JednaProba(myDevice, Klasa, ID_Byte, 0xFFFF, output, out byte[] replayFromDevice);
+            RezultatFunkcji result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz_JednaProba(myDevice, Klasa, ID_Byte, 0xFFFF, output, out byte[] replyFromDevice);
             return result;
         }
 
@@ -540,13 +540,13 @@ namespace VallaDor.Models
         {
             // Command 0x13 uses the same address header as 0x12, followed by one group byte. grupa
             // is cut to its low 8 bits.
-            RezultatFunkcji result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz_JednaProba(myDevice, Klasa, ID_Byte, 0xFFFF, new byte[] { 0x13, (byte)pilotOdbiornika.Sector, (byte)(pilotOdbiornika.Sector >> 8), pilotOdbiornika.Position, 0x00, (byte)grupa }, out byte[] replayFromDevice);
+            RezultatFunkcji result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz_JednaProba(myDevice, Klasa, ID_Byte, 0xFFFF, new byte[] { 0x13, (byte)pilotOdbiornika.Sector, (byte)(pilotOdbiornika.Sector >> 8), pilotOdbiornika.Position, 0x00, (byte)grupa }, out byte[] replyFromDevice);
             return result;
         }
 
         public RezultatFunkcji AktualizujBlokadePilota(HumanInterfaceDevice myDevice, OdczytanyPilotOdbiornika pilotOdbiornika, bool zablokowany)
         {
-            RezultatFunkcji result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz_JednaProba(myDevice, Klasa, ID_Byte, 0xFFFF, new byte[] { 0x14, (byte)pilotOdbiornika.Sector, (byte)(pilotOdbiornika.Sector >> 8), pilotOdbiornika.Position, 0x00, (byte)(zablokowany ? 0x00 : 0xFF) }, out byte[] replayFromDevice);
+            RezultatFunkcji result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz_JednaProba(myDevice, Klasa, ID_Byte, 0xFFFF, new byte[] { 0x14, (byte)pilotOdbiornika.Sector, (byte)(pilotOdbiornika.Sector >> 8), pilotOdbiornika.Position, 0x00, (byte)(zablokowany ? 0x00 : 0xFF) }, out byte[] replyFromDevice);
             return result;
         }
 
@@ -614,10 +614,10 @@ namespace VallaDor.Models
                         return result;
                     }
 
-                    Application.Current.Dispatcher.Invoke((Action)(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
-                        updateProgressBarEventHandler.Invoke((double)i / (double)(ileOperacjiNaFlash), null);
-                    }));
+                        updateProgressBarEventHandler.Invoke((double)i / ileOperacjiNaFlash, null);
+                    });
                 }
 
 
@@ -643,10 +643,10 @@ namespace VallaDor.Models
                         return result;
                     }
 
-                    Application.Current.Dispatcher.Invoke((Action)(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
-                        updateProgressBarEventHandler.Invoke((double)i / (double)ileOperacjiNaFlash, null);
-                    }));
+                        updateProgressBarEventHandler.Invoke((double)i / ileOperacjiNaFlash, null);
+                    });
                 }
 
                 result = RezultatFunkcji.Powodzenie;
@@ -660,10 +660,10 @@ namespace VallaDor.Models
             {
                 // The progress window is closed on every exit path, including early returns and
                 // exceptions.
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     closeProgressBarEventHandler.Invoke(null, null);
-                }));
+                });
             }
         }
 
@@ -736,12 +736,12 @@ namespace VallaDor.Models
                         return;
                     }
 
-                    Application.Current.Dispatcher.Invoke((Action)(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         // Progress counts EEPROM and flash blocks together, so EEPROM writes fill
                         // only the first part of the bar.
-                        updateProgressBarEventHandler.Invoke((double)i / (double)(ileOperacjiNaFlash + ileOperacjiNaEeprom), null);
-                    }));
+                        updateProgressBarEventHandler.Invoke((double)i / (ileOperacjiNaFlash + ileOperacjiNaEeprom), null);
+                    });
                 }
 
 
@@ -773,10 +773,10 @@ namespace VallaDor.Models
                         return;
                     }
 
-                    Application.Current.Dispatcher.Invoke((Action)(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
-                        updateProgressBarEventHandler.Invoke((double)(ileOperacjiNaEeprom + i) / (double)(ileOperacjiNaFlash + ileOperacjiNaEeprom), null);
-                    }));
+                        updateProgressBarEventHandler.Invoke((double)(ileOperacjiNaEeprom + i) / (ileOperacjiNaFlash + ileOperacjiNaEeprom), null);
+                    });
                 }
 
                 zapisZakonczonyPomyslnie = true;
@@ -789,14 +789,14 @@ namespace VallaDor.Models
             {
                 // Close and finish are reported on every path. zapisZakonczonyPomyslnie is true
                 // only if every block was written.
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     closeProgressBarEventHandler.Invoke(null, null);
-                }));
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                });
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     finishedEventHandler.Invoke(zapisZakonczonyPomyslnie, null);
-                }));
+                });
             }
         }
 
@@ -896,8 +896,8 @@ namespace VallaDor.Models
         {
             RezultatFunkcji result = RezultatFunkcji.Powodzenie;
 
-            byte[] CheckPin = new byte[2] { (byte)(((byte)(PIN[0] << 0) & 0x0F) + ((byte)(PIN[1] << 4) & 0xF0)),
-                                            (byte)(((byte)(PIN[2] << 0) & 0x0F) + ((byte)(PIN[3] << 4) & 0xF0)) };
+            byte[] CheckPin = new byte[2] { (byte)((PIN[0] & 0x0F) + ((PIN[1] << 4) & 0xF0)),
+                                            (byte)((PIN[2] & 0x0F) + ((PIN[3] << 4) & 0xF0)) };
 
             if ((result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, (ushort)RejestryOdbiornika.CheckPIN_LSB, CheckPin)) == RezultatFunkcji.Powodzenie)
             {
@@ -931,8 +931,8 @@ namespace VallaDor.Models
             RezultatFunkcji result;
 
             // Same nibble packing as in _SprawdzPin, using PINnew.
-            byte[] CheckPin = new byte[2] { (byte)(((byte)(PINnew[0] << 0) & 0x0F) + ((byte)(PINnew[1] << 4) & 0xF0)),
-                                            (byte)(((byte)(PINnew[2] << 0) & 0x0F) + ((byte)(PINnew[3] << 4) & 0xF0)) };
+            byte[] CheckPin = new byte[2] { (byte)((PINnew[0] & 0x0F) + ((PINnew[1] << 4) & 0xF0)),
+                                            (byte)((PINnew[2] & 0x0F) + ((PINnew[3] << 4) & 0xF0)) };
 
             if ((result = ObslugaUrzadzenia.FunkcjeUrzadzenia.Zapisz(myDevice, Klasa, ID_Byte, (ushort)RejestryOdbiornika.SetPIN_LSB, CheckPin)) == RezultatFunkcji.Powodzenie)
             {
@@ -1025,8 +1025,8 @@ namespace VallaDor.Models
                     if ((result = OdczytajNazwe(myDevice)) == RezultatFunkcji.Powodzenie)
                     {
                         byte[] dane = new byte[80];
-                        Array.Copy(blokDanych1, 0, dane, 27, blokDanych1.Length);
-                        Array.Copy(blokDanych2, 0, dane, 27 + blokDanych1Len, blokDanych2.Length);
+                        Array.Copy(blokDanych1, 0, dane, (int)RejestryOdbiornika.LiczbaZarejestrowanychPilotow_LSB, blokDanych1.Length);
+                        Array.Copy(blokDanych2, 0, dane, (int)RejestryOdbiornika.LiczbaZarejestrowanychPilotow_LSB + blokDanych1Len, blokDanych2.Length);
                         Import(dane);
                     }
                 }
@@ -1086,9 +1086,6 @@ namespace VallaDor.Models
         {
             try
             {
-
-                byte[] blokZeKonfiguracjamiPrzekaznikow;
-
                 byte[] outputPackage = new byte[81];
                 {
                     //zapiszmy czas komputera na urządzeniu
@@ -1123,13 +1120,10 @@ namespace VallaDor.Models
                     outputPackage[(int)RejestryOdbiornika.SposobPodtrzymaniaOtwarcia] |= (byte)((OkresImpulsow == string.Empty ? 1 : int.Parse(OkresImpulsow)) & 0b00111111);
                 }
 
-                blokZeKonfiguracjamiPrzekaznikow = KonfiguracjaPrzekaznika.Export();
                 // The relay block goes at register 40 and the calendar at register 43. Their
                 // Size() values must fit before the next block, at 42 and 68.
-                Array.Copy(blokZeKonfiguracjamiPrzekaznikow, 0, outputPackage, (int)RejestryOdbiornika.KonfiguracjaPrzekaznika_LSB, KonfiguracjaPrzekaznika.Size());
-
-                blokZeKonfiguracjamiPrzekaznikow = Kalendarz.Export();
-                Array.Copy(blokZeKonfiguracjamiPrzekaznikow, 0, outputPackage, (int)RejestryOdbiornika.KalendarzDniWolne_nPracuje, Kalendarz.Size());
+                Array.Copy(KonfiguracjaPrzekaznika.Export(), 0, outputPackage, (int)RejestryOdbiornika.KonfiguracjaPrzekaznika_LSB, KonfiguracjaPrzekaznika.Size());
+                Array.Copy(Kalendarz.Export(), 0, outputPackage, (int)RejestryOdbiornika.KalendarzDniWolne_nPracuje, Kalendarz.Size());
 
                 Array.Copy(ManufacturerKey, 0, outputPackage, (int)RejestryOdbiornika.ManufacturerKey_0, ManufacturerKey.Length);
                 Array.Copy(ManufacturerNIP, 0, outputPackage, (int)RejestryOdbiornika.ManufacturerNIP_0, ManufacturerNIP.Length);
