@@ -237,7 +237,7 @@ namespace VallaDor.Models
             {
                 foreach (var obj in list)
                 {
-                    obj.IsMachingTheSearchCriteria = (obj.Opis != null && obj.Opis.ToLower().Contains(pattern.ToLower())) || obj.Numer.ToString().ToLower().Contains(pattern.ToLower()); ;
+                    obj.IsMachingTheSearchCriteria = (obj.Opis != null && obj.Opis.ToLower().Contains(pattern.ToLower())) || obj.Numer.ToString().ToLower().Contains(pattern.ToLower());
                 }
             }
         }
@@ -249,7 +249,7 @@ namespace VallaDor.Models
 
             foreach (var _data in list)
                 numbers_list.Add(_data.Numer);
-            return (ushort)Enumerable.Range(1, (int)Math.Pow(2, 16) - 1).Except(numbers_list).FirstOrDefault();
+            return (ushort)Enumerable.Range(1, UInt16.MaxValue).Except(numbers_list).FirstOrDefault();
 
         }
     }

@@ -632,14 +632,12 @@ namespace VallaDor.Models
 
                 for(int i=0;i<4;++i)
                 {
-                    byte[] temp1 = ZdarzeniaDniPracujace[i].ToBytes();
-                    Array.Copy(temp1, 0, toret, 1 + 3 * i, 3);
+                    Array.Copy(ZdarzeniaDniPracujace[i].ToBytes(), 0, toret, 1 + 3 * i, 3);
                 }
 
                 for (int i = 0; i < 4; ++i)
                 {
-                    byte[] temp2 = ZdarzeniaDniWolne[i].ToBytes();
-                    Array.Copy(temp2, 0, toret, 1 + 3 * 4 + 3 * i, 3);
+                    Array.Copy(ZdarzeniaDniWolne[i].ToBytes(), 0, toret, 1 + 3 * 4 + 3 * i, 3);
                 }
             }
             else
