@@ -20,8 +20,8 @@ namespace VallaDor.Models
         private HumanInterfaceDevice _hid;
         private Int32 VID;
         private Int32 PID;
-        private Thread _myThread;
-        private Thread _myThread2;
+        private Thread _watekSzukania;
+        private Thread _watekNazw;
         public byte[] NIP;
 
 
@@ -37,26 +37,26 @@ namespace VallaDor.Models
         {
             this.VID = vid;
             this.PID = pid;
-            _myThread = new Thread(Szukaj);
+            _watekSzukania = new Thread(Szukaj);
         }
 
         public void Start()
         {
 
-            _myThread.Start();
+            _watekSzukania.Start();
         }
         public void GetNames(ObservableCollection<Odbiornik> list)
         {
             this.znalezioneOdbiorniki = list;
-            _myThread2 = new Thread(ReadNames);
-            _myThread2.Start();
+            _watekNazw = new Thread(ReadNames);
+            _watekNazw.Start();
         }
 
         public void Stop()
         {
-            while (_myThread.IsAlive)
+            while (_watekSzukania.IsAlive)
             {
-                _myThread.Abort();
+                _watekSzukania.Abort();
                 Thread.Sleep(100);
             }
         }
@@ -218,10 +218,10 @@ namespace VallaDor.Models
                     byte[] nr_rdo = new byte[] { DaneOdbiornika[0], DaneOdbiornika[1], DaneOdbiornika[2], DaneOdbiornika[3] };
                     Thread.Sleep(10);
                     byte[] nip = new byte[5];
-                    byte[] nip2 = new byte[5] { 0, 0, 0, 0, 0 };
-                    byte[] nip3 = new byte[5] { 0xff, 0xff, 0xff, 0xff, 0xff };
+                    byte[] nipPusty = new byte[5] { 0, 0, 0, 0, 0 };
+                    byte[] nipSkasowany = new byte[5] { 0xff, 0xff, 0xff, 0xff, 0xff };
                     Array.Copy(DaneOdbiornika, 4, nip, 0, 5);
-                    if (nip.SequenceEqual(NIP) || nip.SequenceEqual(nip2) || nip.SequenceEqual(nip3))
+                    if (nip.SequenceEqual(NIP) || nip.SequenceEqual(nipPusty) || nip.SequenceEqual(nipSkasowany))
                     {
                         
                         byte[] ack_data = new byte[] { Odbiornik.Klasa[0], Odbiornik.Klasa[1], DaneOdbiornika[0], DaneOdbiornika[1], DaneOdbiornika[2], DaneOdbiornika[3] };
