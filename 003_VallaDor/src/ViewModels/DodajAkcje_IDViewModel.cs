@@ -68,7 +68,7 @@ namespace VallaDor.ViewModels
 				SetProperty(ref _ListaObiektowWjazdySelectedItem, value);
 				// Submit is enabled only while a gate is selected; clearing the gate also disables
 				// it.
-				Selected_CanSubmitValue = value != null ? true : false;
+				Selected_CanSubmitValue = value != null;
 			}
 		}
 

@@ -37,8 +37,7 @@ namespace VallaDor.ViewModels
 			set
 			{
 				// Non-digits are stripped first, so "a1b2" becomes "12".
-				var tmp = new string(value.Where(c => char.IsDigit(c)).ToArray());
-				value = tmp;
+				value = new string(value.Where(c => char.IsDigit(c)).ToArray());
 
 				if (value == null || value == String.Empty)
 				{
