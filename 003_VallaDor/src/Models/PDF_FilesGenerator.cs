@@ -166,11 +166,11 @@ namespace VallaDor.Models
             BaseFont headerbasefont_numer = BaseFont.CreateFont("Helvetica-Bold", BaseFont.CP1250, BaseFont.EMBEDDED);
             iTextSharp.text.Font iTextSharpFont_header_numer = new iTextSharp.text.Font(headerbasefont_numer, 10, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black);
 
-            PdfPCell cell_nazwa_naglowek = new PdfPCell();
-            cell_nazwa_naglowek.Border = PdfPCell.NO_BORDER;
-            cell_nazwa_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
-            cell_nazwa_naglowek.AddElement(new Chunk("Numer wjazdu", iTextSharpFont_header_numer));
-            table.AddCell(cell_nazwa_naglowek);
+            PdfPCell cell_numer_naglowek = new PdfPCell();
+            cell_numer_naglowek.Border = PdfPCell.NO_BORDER;
+            cell_numer_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
+            cell_numer_naglowek.AddElement(new Chunk("Numer wjazdu", iTextSharpFont_header_numer));
+            table.AddCell(cell_numer_naglowek);
 
             PdfPCell cell_opis_naglowek = new PdfPCell();
             cell_opis_naglowek.Border = PdfPCell.NO_BORDER;
@@ -392,42 +392,42 @@ namespace VallaDor.Models
             cell_numer_naglowek.AddElement(new Chunk("L.p.", iTextSharpFont_naglowek));
             table.AddCell(cell_numer_naglowek);
 
-            PdfPCell cell_data_naglowek = new PdfPCell();
-            cell_data_naglowek.Border = PdfPCell.NO_BORDER;
-            cell_data_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
-            cell_data_naglowek.AddElement(new Chunk("Podpis", iTextSharpFont_naglowek));
-            table.AddCell(cell_data_naglowek);
-
-            PdfPCell cell_rozkaz_Naglowek = new PdfPCell();
-            cell_rozkaz_Naglowek.Border = PdfPCell.NO_BORDER;
-            cell_rozkaz_Naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
-            cell_rozkaz_Naglowek.AddElement(new Chunk("Opis", iTextSharpFont_naglowek));
-            table.AddCell(cell_rozkaz_Naglowek);
+            PdfPCell cell_podpis_naglowek = new PdfPCell();
+            cell_podpis_naglowek.Border = PdfPCell.NO_BORDER;
+            cell_podpis_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
+            cell_podpis_naglowek.AddElement(new Chunk("Podpis", iTextSharpFont_naglowek));
+            table.AddCell(cell_podpis_naglowek);
 
             PdfPCell cell_opis_naglowek = new PdfPCell();
             cell_opis_naglowek.Border = PdfPCell.NO_BORDER;
             cell_opis_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
-            cell_opis_naglowek.AddElement(new Chunk("Utworzony", iTextSharpFont_naglowek));
+            cell_opis_naglowek.AddElement(new Chunk("Opis", iTextSharpFont_naglowek));
             table.AddCell(cell_opis_naglowek);
 
-            PdfPCell cell_wyslan_naglowek = new PdfPCell();
-            cell_wyslan_naglowek.Border = PdfPCell.NO_BORDER;
-            cell_wyslan_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
-            cell_wyslan_naglowek.AddElement(new Chunk("Ważność", iTextSharpFont_naglowek));
-            table.AddCell(cell_wyslan_naglowek);
+            PdfPCell cell_data_naglowek = new PdfPCell();
+            cell_data_naglowek.Border = PdfPCell.NO_BORDER;
+            cell_data_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
+            cell_data_naglowek.AddElement(new Chunk("Utworzony", iTextSharpFont_naglowek));
+            table.AddCell(cell_data_naglowek);
 
-            PdfPCell cell_aktywny_naglowek = new PdfPCell();
-            cell_aktywny_naglowek.Border = PdfPCell.NO_BORDER;
-            cell_aktywny_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
-            cell_aktywny_naglowek.AddElement(new Chunk("Stan", iTextSharpFont_naglowek));
-            table.AddCell(cell_aktywny_naglowek);
+            PdfPCell cell_waznosc_naglowek = new PdfPCell();
+            cell_waznosc_naglowek.Border = PdfPCell.NO_BORDER;
+            cell_waznosc_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
+            cell_waznosc_naglowek.AddElement(new Chunk("Ważność", iTextSharpFont_naglowek));
+            table.AddCell(cell_waznosc_naglowek);
+
+            PdfPCell cell_stan_naglowek = new PdfPCell();
+            cell_stan_naglowek.Border = PdfPCell.NO_BORDER;
+            cell_stan_naglowek.BackgroundColor = iTextSharp.text.BaseColor.White;
+            cell_stan_naglowek.AddElement(new Chunk("Stan", iTextSharpFont_naglowek));
+            table.AddCell(cell_stan_naglowek);
 
             // DataStworzenia is passed to Chunk as text, so this ordering compares strings rather
             // than dates. The L.p. numbers follow this sorted order.
             listaPilotow = listaPilotow.OrderBy(x => x.DataStworzenia).ToList();
             for (int i = 0; i < listaPilotow.Count; i++)
             {
-                OdczytanyPilotOdbiornika ld = listaPilotow[i];
+                OdczytanyPilotOdbiornika pilot = listaPilotow[i];
 
                 BaseFont bf = BaseFont.CreateFont("Helvetica", BaseFont.CP1250, BaseFont.EMBEDDED);
                 iTextSharp.text.Font iTextSharpFont = new iTextSharp.text.Font(bf, 8, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black);
@@ -460,11 +460,11 @@ namespace VallaDor.Models
                 // The row number comes from the position after sorting, not from the pilot's
                 // position in the caller's list.
                 cell_numer.AddElement(new Chunk((i + 1).ToString(), iTextSharpFont));
-                cell_podpis.AddElement(new Chunk(ld.Podpis, iTextSharpFont));
-                cell_opis.AddElement(new Chunk(ld.Opis, iTextSharpFont));
-                cell_data.AddElement(new Chunk(ld.DataStworzenia, iTextSharpFont));
-                cell_waznosc.AddElement(new Chunk(ld.DataWaznosci, iTextSharpFont));
-                cell_stan.AddElement(new Chunk(ld.IsBlocked_String, iTextSharpFont));
+                cell_podpis.AddElement(new Chunk(pilot.Podpis, iTextSharpFont));
+                cell_opis.AddElement(new Chunk(pilot.Opis, iTextSharpFont));
+                cell_data.AddElement(new Chunk(pilot.DataStworzenia, iTextSharpFont));
+                cell_waznosc.AddElement(new Chunk(pilot.DataWaznosci, iTextSharpFont));
+                cell_stan.AddElement(new Chunk(pilot.IsBlocked_String, iTextSharpFont));
 
                 table.AddCell(cell_numer);
                 table.AddCell(cell_podpis);
@@ -579,7 +579,7 @@ namespace VallaDor.Models
             listaPilotow = listaPilotow.OrderBy(x => x.serialDate).ToList();
             for (int i = 0; i < listaPilotow.Count; i++)
             {
-                PilotData ld = listaPilotow[i];
+                PilotData pilot = listaPilotow[i];
 
                 BaseFont bf = BaseFont.CreateFont("Helvetica", BaseFont.CP1250, BaseFont.EMBEDDED);
                 iTextSharp.text.Font iTextSharpFont = new iTextSharp.text.Font(bf, 8, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black);
@@ -610,24 +610,24 @@ namespace VallaDor.Models
                 cell_Data.BackgroundColor = iTextSharp.text.BaseColor.White;
 
                 cell_lp.AddElement(new Chunk((i + 1).ToString(), iTextSharpFont));
-                cell_typPilota.AddElement(new Chunk(ld.typPilotaEnum_View,iTextSharpFont));
+                cell_typPilota.AddElement(new Chunk(pilot.typPilotaEnum_View,iTextSharpFont));
 
                 // A missing podpis prints as dashes rather than an empty cell, which keeps the row
                 // height consistent.
-                if(ld.podpis!=null)
-                    cell_podpisPilota.AddElement(new Chunk(ld.podpis.DisplayValue, iTextSharpFont));
+                if(pilot.podpis!=null)
+                    cell_podpisPilota.AddElement(new Chunk(pilot.podpis.DisplayValue, iTextSharpFont));
                 else
                     cell_podpisPilota.AddElement(new Chunk("-----", iTextSharpFont));
 
-                cell_opisPilota.AddElement(new Chunk(ld.opis, iTextSharpFont));
+                cell_opisPilota.AddElement(new Chunk(pilot.opis, iTextSharpFont));
                 // The date is built without zero padding or culture formatting. Day 5 of month 3
                 // prints as "5.3." followed by the four-digit year, independent of the machine's
                 // regional settings.
-                cell_NrSeryjnyPilota.AddElement(new Chunk(ld.serialDate.Day.ToString() + "." + ld.serialDate.Month.ToString() + "." + ld.serialDate.Year.ToString(), iTextSharpFont));
+                cell_NrSeryjnyPilota.AddElement(new Chunk(pilot.serialDate.Day.ToString() + "." + pilot.serialDate.Month.ToString() + "." + pilot.serialDate.Year.ToString(), iTextSharpFont));
 
                 // A pilot with no expiry date shows dashes in the Ważność column.
-                if (ld.dataWaznosci.HasValue)
-                    cell_Data.AddElement(new Chunk(ld.dataWaznosci.Value.Day.ToString() + "." + ld.dataWaznosci.Value.Month.ToString() + "." + ld.dataWaznosci.Value.Year.ToString(), iTextSharpFont));
+                if (pilot.dataWaznosci.HasValue)
+                    cell_Data.AddElement(new Chunk(pilot.dataWaznosci.Value.Day.ToString() + "." + pilot.dataWaznosci.Value.Month.ToString() + "." + pilot.dataWaznosci.Value.Year.ToString(), iTextSharpFont));
                 else
                     cell_Data.AddElement(new Chunk("-----", iTextSharpFont));
 
