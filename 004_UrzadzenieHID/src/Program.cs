@@ -11,10 +11,10 @@ namespace UrzadzenieHID
 
         static void Main(string[] args)
         {
-            HumanInterfaceDevice dziwneUrzadzenie = new HumanInterfaceDevice(VID, PID, "Przywolywacz");
+            HumanInterfaceDevice przywolywacz = new HumanInterfaceDevice(VID, PID, "Przywolywacz");
 
             // Retries every 500 ms until a matching receiver is present and opens.
-            while (!dziwneUrzadzenie.Connect())
+            while (!przywolywacz.Connect())
             {
                 Console.WriteLine("Błąd przy połączeniu!");
                 Thread.Sleep(500);
@@ -29,22 +29,22 @@ namespace UrzadzenieHID
 
                 byte[] odebrane;
 
-                if (dziwneUrzadzenie.Read(out odebrane))
+                if (przywolywacz.Read(out odebrane))
                 {
                     Console.WriteLine("Komenda USB: " + odebrane[0].ToString());
                     Console.WriteLine("Size: " + odebrane[1].ToString());
 
                     // Little-endian 16-bit counter from bytes 2 and 3, e.g. 0x34, 0x12 gives 4660.
-                    Console.WriteLine("Licznik: " + ((int)(odebrane[2] | odebrane[3] << 8 & 0xFF00)).ToString());
+                    Console.WriteLine("Licznik: " + (odebrane[2] | odebrane[3] << 8 & 0xFF00).ToString());
 
                     Console.WriteLine("ID (0 1 2 3): " + odebrane[6].ToString() + " " + odebrane[7].ToString() + " " + odebrane[8].ToString() + " " + odebrane[9].ToString());
 
                     // Bit 7 of byte 10 is the battery flag; the low 7 bits are the key code.
                     Console.WriteLine("Stan baterii: " + (odebrane[10] >> 7).ToString());
-                    Console.WriteLine("Klawisz: " + (odebrane[10] & (byte)127).ToString());
+                    Console.WriteLine("Klawisz: " + (odebrane[10] & 127).ToString());
 
                     Console.WriteLine("Kanal pilota: " + (odebrane[9] & 0x03).ToString());
-                    Console.WriteLine("Kanal odbiorczy: " + (int)odebrane[11]);
+                    Console.WriteLine("Kanal odbiorczy: " + odebrane[11]);
 
                     // The received buffer is reused as the acknowledgement, with command 2 and
                     // size 1 written over its header.
@@ -54,7 +54,7 @@ namespace UrzadzenieHID
 
                     // Key code 127 assigns the remote a new random four-byte ID; bytes 4 and 5
                     // then take the new ID byte 3 and the key byte.
-                    if ((odebrane[10] & (byte)127) == 127)
+                    if ((odebrane[10] & 127) == 127)
                     {
                         byte[] losowyID = new byte[4];
 
@@ -63,10 +63,10 @@ namespace UrzadzenieHID
                             rnd.GetBytes(losowyID);
                         }
 
-                        odebrane[6] = (byte)losowyID[0];
-                        odebrane[7] = (byte)losowyID[1];
-                        odebrane[8] = (byte)losowyID[2];
-                        odebrane[9] = (byte)losowyID[3];
+                        odebrane[6] = losowyID[0];
+                        odebrane[7] = losowyID[1];
+                        odebrane[8] = losowyID[2];
+                        odebrane[9] = losowyID[3];
 
                         odebrane[4] = odebrane[9];
                         odebrane[5] = odebrane[10];
@@ -79,7 +79,7 @@ namespace UrzadzenieHID
                         zbyt_szybkie_odczyty = false;
                         // Clearing the flag before writing means a failed acknowledgement is not
                         // retried on the next report.
-                        if (!dziwneUrzadzenie.Write(odebrane))
+                        if (!przywolywacz.Write(odebrane))
                         {
                             Console.WriteLine("Blad przy potwierdzeniu!");
                         }
@@ -96,7 +96,7 @@ namespace UrzadzenieHID
                 {
                     // A failed read (no report in time, or the receiver was unplugged) reconnects as
                     // at start, instead of reading again from a broken stream at once.
-                    while (!dziwneUrzadzenie.ReConnect())
+                    while (!przywolywacz.ReConnect())
                     {
                         Console.WriteLine("Błąd przy połączeniu!");
                         Thread.Sleep(500);
