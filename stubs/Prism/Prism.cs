@@ -1,5 +1,5 @@
 // ATRAPA (stand-in) biblioteki Prism.Core, której tu nie ma w rejestrze pakietów: tylko to, czego używa
-// 003_VallaDor - BindableBase (SetProperty, RaisePropertyChanged) i DelegateCommand / DelegateCommand<T>.
+// VallaDor - BindableBase (SetProperty, RaisePropertyChanged) i DelegateCommand / DelegateCommand<T>.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

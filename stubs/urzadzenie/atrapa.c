@@ -2,7 +2,7 @@
  * ATRAPA URZĄDZEŃ (stand-in for the devices): nie jest to oprogramowanie puszki ani odbiorników.
  * Demon FUSE, który w katalogu montowania wystawia:
  *   hidraw0     - puszka "Uniwersalny Konfigurator Radiowy" (VID 04D8, PID 55AB): wykonuje komendy
- *                 raportów opisanych na początku 002_ObslugaUrzadzenia/src/ObslugaPuszki/FunkcjePuszki.cs
+ *                 raportów opisanych na początku ObslugaUrzadzenia/src/ObslugaPuszki/FunkcjePuszki.cs
  *                 i przekazuje pakiety radiowe urządzeniom z pliku danych (urzadzenia.txt),
  *   hidraw1     - "Przywolywacz" (ten sam VID i PID): każda linia zapisana do pliku "przyciski"
  *                 ("ID klawisz bateria kanal", np. "0A0B0C0D 5 0 1") staje się jednym raportem wejściowym,
